@@ -205,8 +205,8 @@ namespace Game2
                 {
                     // A separate sprite batch with the level transform draws the flash centred on
                     // the vehicle.
-                    GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend,
-                              SpriteSortMode.Deferred, SaveStateMode.None, transfoMatrix);
+                    GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred,
+                              BlendState.NonPremultiplied, null, null, null, null, transfoMatrix);
 
                     GameInfo.Instance.ScreenManager.SpriteBatch.Draw(textureMuzzleFlash, geom.position,null, Color.White, geom.angle,
                         new Vector2(textureMuzzleFlash.Width / 2, textureMuzzleFlash.Height / 2), 1, spriteEffect, 0.0f);

@@ -82,8 +82,8 @@ namespace Game2
             {
                 transfoMatrix = Camera.Instance.CreateTransfoMatrix(1, 1);
 
-                GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred,
-                    SaveStateMode.None, transfoMatrix);
+                GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive,
+                    null, null, null, null, transfoMatrix);
 
                 GameInfo.Instance.ScreenManager.SpriteBatch.Draw(texture, geom.position, null, Color.Red, geom.angle, origin, 2.5f,
                     SpriteEffects.None, 0f);

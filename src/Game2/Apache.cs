@@ -77,7 +77,7 @@ namespace Game2
 
             // Easy difficulty gives a lighter body (14 instead of 15), presumably easier to lift
             // with the same thrust.
-            if (GameInfo.Instance.difficulty == LevelDifficulty.EASY)
+            if (GameInfo.Instance.difficulty == Difficulty.Easy)
             {
                 geom = new Geom(14f, new Vector2(0.03f, 0.03f));
             }
@@ -388,7 +388,7 @@ namespace Game2
                 {
                     // Uses the helicopter's world transform so the flash is placed in world space
                     // like the body.
-                    GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, transfoMatrix);
+                    GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, transfoMatrix);
                     // The origin offset puts the flash at the gun, which sits on the other side of
                     // the sprite when it is flipped.
                     GameInfo.Instance.ScreenManager.SpriteBatch.Draw(textureMuzzleFlash, geom.position, null, Color.White, geom.angle, new Vector2(offsetMuzzleFlash, -13), 1, spriteEffect, 0);

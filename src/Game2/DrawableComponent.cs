@@ -87,7 +87,7 @@ namespace Game2
 			{
 				this.geom.Active = true;
 				Matrix value = Camera.Instance.CreateTransfoMatrix(1f, 1f);
-				GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, value);
+				GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, value);
 				GameInfo.Instance.ScreenManager.SpriteBatch.Draw(this.texture, this.geom.position, null, this.color, this.geom.angle, this.origin, this.scale, SpriteEffects.None, 0f);
 				GameInfo.Instance.ScreenManager.SpriteBatch.End();
 				return;

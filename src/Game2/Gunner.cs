@@ -141,7 +141,7 @@ namespace Game2
                 this.transfoMatrix = Camera.Instance.CreateTransfoMatrix(1, 1);
                 // Additive blending makes the bullet glow over the scene; each bullet opens and
                 // closes its own batch.
-                GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None, transfoMatrix);            
+                GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive, null, null, null, null, transfoMatrix);            
                 GameInfo.Instance.ScreenManager.SpriteBatch.Draw(texture, geom.position, null, Color.White, geom.angle, origin, 1.0f, SpriteEffects.None, 0.0f);
                 GameInfo.Instance.ScreenManager.SpriteBatch.End();
             }
@@ -410,7 +410,7 @@ namespace Game2
                 //if shooting, draw muzzle flah        
                 if (shoot)
                 {
-                    GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.transfoMatrix);
+                    GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, this.transfoMatrix);
             
                     GameInfo.Instance.ScreenManager.SpriteBatch.Draw(textureMuzzleFlash, geom.position, null, Color.White, geom.angle, new Vector2(textureMuzzleFlash.Width / 2, textureMuzzleFlash.Height / 2), 1.0f, spriteEffect, 0.0f);
                     

@@ -121,7 +121,7 @@ namespace Game2
             heightGeom = new Geom();
             heightGeom.CreateRectangleGeom(pixel, Vector2.Zero);
             heightGeom.OnCollision += new Geom.CollisionEventHandler(HeightCollision);
-            heightGeom.collisionCategory = (Int32)Collisions.Categories.helicoFloat;
+            heightGeom.collisionCategory = (Int32)CollisionCategory.helicoFloat;
             heightGeom.team = playerId;
 
             side = -1;
@@ -728,7 +728,7 @@ namespace Game2
             if (Active)
             {
                 transfoMatrix = Camera.Instance.CreateTransfoMatrix(1, 1);
-                GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, transfoMatrix);
+                GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, transfoMatrix);
                 animationPlayer.Draw(geom.position, Color.White, geom.angle, 1, spriteEffect);
                 GameInfo.Instance.ScreenManager.SpriteBatch.End();
             }
@@ -744,8 +744,8 @@ namespace Game2
         {
             // Multiplier pickups are ignored, so they do not count as ground for the height
             // reading.
-            if (geom2.collisionCategory < (Int32)Collisions.Categories.multiplicator1
-                || geom2.collisionCategory > (Int32)Collisions.Categories.multiplicator6)
+            if (geom2.collisionCategory < (Int32)CollisionCategory.multiplicator1
+                || geom2.collisionCategory > (Int32)CollisionCategory.multiplicator6)
             {
                 height = Math.Abs(geom1.rectangle.Y - position.Y);
                 heightGeom.position = new Vector2(geom.position.X, geom.position.Y + geom.height / 2 + 10);
@@ -762,11 +762,11 @@ namespace Game2
             // Any contact outside the multiplier and owner categories counts as landing. Helipads
             // refuel by 0.3 per contact up to about 99, hospitals set the hospital flag, and trees
             // cost 1 life per contact.
-            if (geom2.collisionCategory < (Int32)Collisions.Categories.multiplicator1
-                || geom2.collisionCategory > (Int32)Collisions.Categories.multiplicator6)
+            if (geom2.collisionCategory < (Int32)CollisionCategory.multiplicator1
+                || geom2.collisionCategory > (Int32)CollisionCategory.multiplicator6)
             {
 
-                if (geom2.collisionCategory != (int)Collisions.Categories.owner)
+                if (geom2.collisionCategory != (int)CollisionCategory.owner)
                 {
                     if (geom2.name == "Helipad" || geom2.name == "helipad")
                     {
@@ -790,14 +790,14 @@ namespace Game2
             // are not included in this test. Sinking below the sea surface is fatal, and any other
             // sea contact costs 30 life.
             if (((geom1.rectangle.Top + 40 > geom2.rectangle.Top
-                && geom2.collisionCategory != (int)Collisions.Categories.sea
-                && geom2.collisionCategory < (Int32)Collisions.Categories.multiplicator1
-                || geom2.collisionCategory > (Int32)Collisions.Categories.multiplicator6)
-                && (!geom2.name.StartsWith("destroyer") && geom2.collisionCategory != (int)Collisions.Categories.owner))
-                || (geom1.rectangle.Top > geom2.rectangle.Top && geom2.collisionCategory == (int)Collisions.Categories.sea))
+                && geom2.collisionCategory != (int)CollisionCategory.sea
+                && geom2.collisionCategory < (Int32)CollisionCategory.multiplicator1
+                || geom2.collisionCategory > (Int32)CollisionCategory.multiplicator6)
+                && (!geom2.name.StartsWith("destroyer") && geom2.collisionCategory != (int)CollisionCategory.owner))
+                || (geom1.rectangle.Top > geom2.rectangle.Top && geom2.collisionCategory == (int)CollisionCategory.sea))
                 life = 0;
 
-            else if (geom2.collisionCategory == (int)Collisions.Categories.sea)
+            else if (geom2.collisionCategory == (int)CollisionCategory.sea)
                 life -= 30;
         }
         /// <summary>

@@ -70,7 +70,7 @@ namespace Game2
             trustFactor = 0.0035f;
 
             //Geom parameters init
-            if (GameInfo.Instance.difficulty == Difficulty.EASY)
+            if (GameInfo.Instance.difficulty == Difficulty.Easy)
             {
                 maxTrustAlarm = -0.85f;
                 geom = new Geom(14, new Vector2(0.03f, 0.03f));
@@ -411,7 +411,7 @@ namespace Game2
                         if (Active && rope.endActive)
                         {
                             transfoMatrix = Camera.Instance.CreateTransfoMatrix(1, 1);
-                            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, transfoMatrix);
+                            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, transfoMatrix);
                             // The bucket is centred on the rope end with its top edge at the rope
                             // end. A 32 px wide bucket is drawn at X - 16.
                             GameInfo.Instance.ScreenManager.SpriteBatch.Draw(bucketTex, new Vector2(rope.endPosition.X - bucketTex.Width / 2, rope.endPosition.Y), Color.White);

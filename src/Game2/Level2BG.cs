@@ -152,7 +152,7 @@ namespace Game2
             // Background part 1
             transfoMatrix = Camera.Instance.CreateTransfoMatrix(0.6f, 1f);
 
-            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, transfoMatrix);
+            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, transfoMatrix);
 
             for (int i = 0; i < texturesSky.Length; i++)
             {
@@ -166,7 +166,7 @@ namespace Game2
             transfoMatrix = Camera.Instance.CreateTransfoMatrix(1f, 1f);
 
             // Draw order puts water first, then waves, then ground on top.
-            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, transfoMatrix);
+            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, transfoMatrix);
 
             for (int i = 0; i < texturesWater.Length; i++)
             {

@@ -51,7 +51,7 @@ namespace Game2
 		{
 			// The 0.6 factor makes the sky move slower than the ground, giving the parallax depth.
 			this.transfoMatrix = Camera.Instance.CreateTransfoMatrix(0.6f, 1f);
-			GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.transfoMatrix);
+			GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, this.transfoMatrix);
 			// Sky and ground arrays are indexed in parallel, so each texture array must match its
 			// position array in length.
 			for (int i = 0; i < this.texturesSky.Length; i++)
@@ -62,7 +62,7 @@ namespace Game2
 			// A separate batch is needed because the ground uses a different transform; drawing it
 			// second keeps it in front of the sky.
 			this.transfoMatrix = Camera.Instance.CreateTransfoMatrix(1f, 1f);
-			GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.transfoMatrix);
+			GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, this.transfoMatrix);
 			for (int i = 0; i < this.texturesGround.Length; i++)
 			{
 				GameInfo.Instance.ScreenManager.SpriteBatch.Draw(this.texturesGround[i], this.positionGround[i], null, Color.White, 0f, new Vector2((float)(this.texturesGround[i].Width / 2), (float)(this.texturesGround[i].Height / 2)), 1f, SpriteEffects.None, 0f);

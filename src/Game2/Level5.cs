@@ -30,7 +30,7 @@ namespace Game2
             SetHelicoPositions();
             AddPlayers();
             background = new Level1BG();
-            if (GameInfo.Instance.difficulty == Difficulty.EASY)
+            if (GameInfo.Instance.difficulty == Difficulty.Easy)
             {
                 carAccident = GameInfo.Instance.inGameContent.Load<Texture2D>("Sprites/Level1/caraccident1");
             }
@@ -268,7 +268,7 @@ namespace Game2
             // camera transform.
             base.Draw(gameTime);
             Matrix transfo = Camera.Instance.CreateTransfoMatrix(1f, 1f);
-            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, transfo);
+            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, null, null, transfo);
             // The texture is drawn centred on its middle. The easy or hard version was chosen in
             // the constructor.
             GameInfo.Instance.ScreenManager.SpriteBatch.Draw(carAccident, new Vector2(13150, 1450), null, Color.White, 0, new Vector2(carAccident.Width / 2, carAccident.Height / 2), 1, SpriteEffects.None, 0);

@@ -65,7 +65,7 @@ namespace Game2
         {
             // A 0.6 factor gives the sky its own parallax against the play layer.
             this.transfoMatrix = Camera.Instance.CreateTransfoMatrix(0.6f, 1);
-            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, this.transfoMatrix);
+            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, this.transfoMatrix);
             for(int i = 0 ; i < this.textures.Length ; ++i)
                 GameInfo.Instance.ScreenManager.SpriteBatch.Draw(this.textures[i], this.positions[i], null, Color.White, 0.0f, new Vector2(this.textures[i].Width / 2, this.textures[i].Height / 2), 1.0f, SpriteEffects.None, 0.0f);
 

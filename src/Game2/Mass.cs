@@ -71,8 +71,8 @@ namespace Game2
             {
                 Matrix transfoMatrix = Camera.Instance.CreateTransfoMatrix(1, 1);
 
-                GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred,
-                    SaveStateMode.None, transfoMatrix);
+                GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied,
+                    null, null, null, null, transfoMatrix);
 
                 GameInfo.Instance.ScreenManager.SpriteBatch.Draw(texture, position, null, Color.White, 0, origin, scale,
                     SpriteEffects.None, 0f);

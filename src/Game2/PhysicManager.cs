@@ -123,7 +123,7 @@ namespace Game2
             if (debug)
             {
                 transfoMatrix = Camera.Instance.CreateTransfoMatrix(1, 1);
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None, transfoMatrix);
+                spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied, null, null, null, null, transfoMatrix);
 
                 // Red for colliding takes priority over black for inactive.
                 Color color = Color.White;

@@ -73,7 +73,7 @@ namespace Game2
 
 
             transfoMatrix = Camera.Instance.CreateTransfoMatrix(1, 1);
-            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None, transfoMatrix);
+            GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, transfoMatrix);
             for (int i = 1; i < vectors.Count; ++i)
             {
                 // Flag i governs the segment ending at point i; flag 0 is never read.

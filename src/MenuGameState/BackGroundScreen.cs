@@ -86,9 +86,9 @@ namespace MenuGameState
             // darkens the texture toward black.
             byte fade = TransitionAlpha;
 
-            // SpriteBlendMode.None ignores texture alpha; the background is opaque and only dimmed
+            // BlendState.Opaque ignores texture alpha; the background is opaque and only dimmed
             // by the colour tint.
-            spriteBatch.Begin(SpriteBlendMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
 
             spriteBatch.Draw(backgroundTexture, fullscreen, new Color(fade, fade, fade));
 

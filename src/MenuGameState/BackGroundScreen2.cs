@@ -83,7 +83,7 @@ namespace MenuGameState
             // Drawn with no blending, so the opaque texture replaces whatever was on screen.
             // Tinting with TransitionAlpha on all three colour channels fades it from black (0) to
             // full brightness (255).
-            spriteBatch.Begin(SpriteBlendMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
 
             spriteBatch.Draw(backgroundTexture, fullscreen, new Color(fade, fade, fade));
             spriteBatch.End();

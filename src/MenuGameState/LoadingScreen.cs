@@ -196,7 +196,7 @@ namespace MenuGameState
             Vector2 textPosition = (viewportSize - textSize) / 2;
 
             // TransitionAlpha makes the text fade in with the screen's transition.
-            Color color = new Color(150, 150, 150,
+            Color color = Color.FromNonPremultiplied(150, 150, 150,
                                             TransitionAlpha);
 
             // The animation advances inside Draw, so it moves whether Draw is called by the screen
@@ -244,9 +244,7 @@ namespace MenuGameState
                 elapsedTicks * TICKS_PER_SECOND /
                 Stopwatch.Frequency);
 
-            return new GameTime(loadStartTime.TotalRealTime + elapsed,
-                                  elapsed,
-                                  loadStartTime.TotalGameTime + elapsed,
+            return new GameTime(loadStartTime.TotalGameTime + elapsed,
                                   elapsed);
         }
 

@@ -51,12 +51,12 @@ namespace MenuGameState
                                         bool isSelected, Microsoft.Xna.Framework.GameTime gameTime)
         {
             // Draw the selected entry in saddle brown, otherwise black.
-            Microsoft.Xna.Framework.Graphics.Color color = isSelected ? Microsoft.Xna.Framework.Graphics.Color.SaddleBrown : Microsoft.Xna.Framework.Graphics.Color.Black;
+            Microsoft.Xna.Framework.Color color = isSelected ? Microsoft.Xna.Framework.Color.SaddleBrown : Microsoft.Xna.Framework.Color.Black;
             double time = gameTime.TotalGameTime.TotalSeconds;
 
             float pulsate = 1;
             // Alpha comes from the screen transition, so the text fades with the screen.
-            color = new Microsoft.Xna.Framework.Graphics.Color(color.R, color.G, color.B, screen.TransitionAlpha);
+            color = Microsoft.Xna.Framework.Color.FromNonPremultiplied(color.R, color.G, color.B, screen.TransitionAlpha);
 
             // Modify the alpha to fade text out during transitions.
         

@@ -261,7 +261,7 @@ namespace MenuGameState
 
             spriteBatch.Draw( blankTextre, 
                               new Rectangle( 0, 0, viewport.Width, viewport.Height ),
-                              new Color( 0, 0, 0, (byte)alpha ));
+                              Color.FromNonPremultiplied( 0, 0, 0, (byte)alpha ));
 
             spriteBatch.End();
         }
