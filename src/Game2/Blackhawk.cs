@@ -28,6 +28,7 @@ namespace Game2
         {
             // Transfer rope existence
             this.hasRope = hasRope;
+            GameInfo.Instance.helicoType = HelicoType.BLACKHAWK;
 
             // Sound
             helico = GameInfo.Instance.inGameContent.Load<SoundEffect>("Sound/InGame/Helico/blackhawk");
@@ -52,7 +53,7 @@ namespace Game2
             trustFactor = 0.003f;
 
             // Geom
-            if (GameInfo.Instance.difficulty == HelicoDifficulty.EASY)
+            if (GameInfo.Instance.difficulty == Difficulty.Easy)
             {
                 maxTrustAlarm = -0.9f; // Easier
 

@@ -52,8 +52,8 @@ namespace Game2
         /// <param name="id">Its id</param>
         public Cannon(Vector2 position, int id)
         {
-            texture = GameInfo.Instance.inGameContent.Load<Texture2D>("Sprites/level3/acannon");
-            textureLowRes = GameInfo.Instance.inGameContent.Load<Texture2D>("Sprites/level3/lowres/acannon");
+            texture = GameInfo.Instance.inGameContent.Load<Texture2D>("Sprites/Level3/acannon");
+            textureLowRes = GameInfo.Instance.inGameContent.Load<Texture2D>("Sprites/Level3/lowres/acannon");
             this.id = id;
             geom = new Geom();
             geom.CreateRectangleGeom(textureLowRes, position);
@@ -209,7 +209,7 @@ namespace Game2
             // Hooking needs a helicopter with a free place, nothing already on its rope and
             // takeObj set. It must sit within ±20 in X and within ±7 of two geom heights above the
             // cannon. For example, with height 10 its Y must lie between cannon Y − 27 and − 13.
-            if (geom2.collisionCategory == 1 && ((Mass)geom2.tag).id == (int)MassId.HELICOPTER && GameInfo.Instance.playerInfo[((Mass)geom2.tag).playerId].placesLeft > 0
+            if (geom2.collisionCategory == 1 && ((Mass)geom2.tag).id == (int)MassId.ROPE && GameInfo.Instance.playerInfo[((Mass)geom2.tag).playerId].placesLeft > 0
             && !GameInfo.Instance.playerInfo[((Mass)geom2.tag).playerId].objOnRope && !onRope && geom2.position.Y < geom1.position.Y - geom1.height * 2 + 7 &&
                 geom2.position.Y > geom1.position.Y - geom1.height * 2 - 7 &&
                 geom2.position.X < geom1.position.X + 20 && geom2.position.X > geom1.position.X - 20 && GameInfo.Instance.playerInfo[((Mass)geom2.tag).playerId].takeObj)

@@ -106,7 +106,7 @@ namespace Game2
 
         private DrawableComponent GetDC(int i)
         {
-            return new DrawableComponent((Global.DC_TYPE)(spriteList).Sprites[i].type,
+            return new DrawableComponent((spriteList).Sprites[i].type,
             (spriteList).Sprites[i].sprite, (spriteList).Sprites[i].position,
             (spriteList).Sprites[i].rotation, (spriteList).Sprites[i].scale,
             (spriteList).Sprites[i].intensity, (spriteList).Sprites[i].alpha,

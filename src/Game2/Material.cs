@@ -30,8 +30,8 @@ namespace Game2
         {
             this.nameid = nameid;
             base.id = id;
-            base.texture = GameInfo.Instance.inGameContent.Load<Texture2D>("Sprites/level1/material" + nameid);
-            base.textureLowRes = GameInfo.Instance.inGameContent.Load<Texture2D>("Sprites/level1/lowres/material" + nameid);
+            base.texture = GameInfo.Instance.inGameContent.Load<Texture2D>("Sprites/Level1/material" + nameid);
+            base.textureLowRes = GameInfo.Instance.inGameContent.Load<Texture2D>("Sprites/Level1/lowres/material" + nameid);
             this.startPosition = position;
             base.geom = new Geom();
             base.geom.CreateRectangleGeom(base.textureLowRes, position);
@@ -51,7 +51,7 @@ namespace Game2
             base.geom.team = -id;
             // Half-width of the delivery window around X 0x44e (1102): easy accepts 1093 to 1111,
             // other difficulties 1098 to 1106.
-            if (GameInfo.Instance.difficulty == GameInfo.Difficulty.easy)
+            if (GameInfo.Instance.difficulty == Difficulty.Easy)
             {
                 this.interval = 10;
             }

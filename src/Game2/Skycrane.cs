@@ -56,7 +56,7 @@ namespace Game2
             trustFactor = 0.0025f;
 
             // Geom
-            if (GameInfo.Instance.difficulty == HelicoDifficulty.EASY)
+            if (GameInfo.Instance.difficulty == Difficulty.Easy)
             {
                 // Easy difficulty raises the alarm threshold in magnitude and uses a lighter body,
                 // 15 instead of 16.
@@ -84,7 +84,7 @@ namespace Game2
             geom.team = playerId;
             geom.tag = this;
             // This helicopter does not collide with BALL-category geometry.
-            geom.notCollidingList.Add((int)ColCate.BALL);
+            geom.notCollidingList.Add((int)CollisionCategory.BALL);
 
             InitGeom();
 

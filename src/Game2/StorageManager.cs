@@ -281,10 +281,10 @@ namespace Game2
             string levelXmlPath;
             // The file name joins level id, player count and 0 for easy or 1 otherwise; level 13
             // with 2 players on easy gives level1320.xml.
-            if (GameInfo.Instance.difficulty == Global.DIFFICULTY.EASY)
-                levelXmlPath = "Levels\\XML\\level" + levelID + nbOfPlayer + "0.xml";
+            if (GameInfo.Instance.difficulty == Difficulty.Easy)
+                levelXmlPath = Path.Combine("Levels", "XML", "level" + levelID + nbOfPlayer + "0.xml");
             else
-                levelXmlPath = "Levels\\XML\\level" + levelID + nbOfPlayer + "1.xml";
+                levelXmlPath = Path.Combine("Levels", "XML", "level" + levelID + nbOfPlayer + "1.xml");
             string levelPath = Path.Combine(StorageContainer.TitleLocation, levelXmlPath);
 
             FileStream fileStream = File.Open(levelPath, FileMode.Open, FileAccess.Read);

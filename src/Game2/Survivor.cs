@@ -25,10 +25,10 @@ namespace Game2
             geom = new Geom();
             geom.CreateRectangleGeom(textureLowRes, position);
             geom.OnCollision += new Geom.CollisionEventHandler(OnCollision);
-            geom.collisionCategory = (Byte)Global.COLLISION_CATEGORY.NPC;
+            geom.collisionCategory = (Byte)CollisionCategory.NPC;
             // Survivors do not collide with background geometry.
-            geom.notCollidingList.Add((Byte)Global.COLLISION_CATEGORY.BACKGROUND);
-            geom.team = (Byte)Global.ENTITY_TEAMS.NPC;
+            geom.notCollidingList.Add((int)CollisionCategory.BACKGROUND);
+            geom.team = (Byte)EntityTeam.NPC;
             geom.scale = 4;
             this.scale = 1;
             origin = new Vector2(texture.Width / 2, texture.Height / 2);
@@ -114,7 +114,7 @@ namespace Game2
         {
             // Rope pickup needs a free seat and an empty rope on that player; it adds 0.3 mass now
             // and takes the seat only on boarding.
-            if (geom2.collisionCategory == (UInt16)Global.COLLISION_CATEGORY.HELI_HOOK && ((Mass)(geom2.tag)).id == (short)Global.ENTITY_ID.ROPE
+            if (geom2.collisionCategory == (UInt16)CollisionCategory.HELI_HOOK && ((Mass)(geom2.tag)).id == (short)MassId.ROPE
                 && GameInfo.Instance.playerInfo[((Mass)(geom2.tag)).playerId].placesLeft > 0 && !GameInfo.Instance.playerInfo[((Mass)(geom2.tag)).playerId].objOnRope)
             {
                 GameInfo.Instance.playerInfo[((Mass)(geom2.tag)).playerId].mass += 0.3f;
@@ -129,7 +129,7 @@ namespace Game2
                 PhysicManager.Instance.Deactivate(geom.id);
                 SoundManagerInGame.Instance.PlaySound(SoundInGame.hook);
             }
-            else if (geom2.collisionCategory == (UInt16)Global.COLLISION_CATEGORY.HELI
+            else if (geom2.collisionCategory == (UInt16)CollisionCategory.Helicopter
                 && GameInfo.Instance.playerInfo[((Helicopter)geom2.tag).PlayerId].placesLeft > 0 && GameInfo.Instance.playerInfo[((Helicopter)geom2.tag).PlayerId].landed && !onRope)
             {
                 GameInfo.Instance.playerInfo[((Helicopter)geom2.tag).PlayerId].placesLeft--;
