@@ -25,6 +25,8 @@ namespace Game2
         private List<Survivor> survivors; // all the survivors
         private int nbOfSurvivors = 0;
 
+        private bool hasRope; // whether the winch works
+
         #endregion Fields
 
         #region Constructor
@@ -33,8 +35,17 @@ namespace Game2
         /// Constructor
         /// </summary>
 
-        public Level8(int nbOfPlayer, PlayerIndex?[] playingPlayers, PlayerIndex controllingPlayer) : base(8, nbOfPlayer, playingPlayers)
+        public Level8(int nbOfPlayer, PlayerIndex?[] playingPlayers, PlayerIndex controllingPlayer)
+            : this(8, false, nbOfPlayer, playingPlayers, controllingPlayer)
         {
+        }
+
+        /// <summary>
+        /// Constructor of a forest search and rescue with the given level id, with or without the winch
+        /// </summary>
+        protected Level8(int levelId, bool hasRope, int nbOfPlayer, PlayerIndex?[] playingPlayers, PlayerIndex controllingPlayer) : base(levelId, nbOfPlayer, playingPlayers)
+        {
+            this.hasRope = hasRope;
             // Set here because the base constructor does not take the controlling player.
             this.controllingPlayer = controllingPlayer;
             // The start positions must exist before AddPlayers, which indexes them by player slot.
@@ -59,7 +70,7 @@ namespace Game2
                 // Only slots with an assigned pad get a helicopter; the other slot stays null.
                 if (playingPlayers[i].HasValue)
                 {
-                    playerList[i] = new HueyCivil(playingPlayers[i].Value, i, this.HelicoStartPositionList[i], this, false);
+                    playerList[i] = new HueyCivil(playingPlayers[i].Value, i, this.HelicoStartPositionList[i], this, hasRope);
                 }
             }
         }
