@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Concurrent;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game2.Tests
+{
+    /// <summary>
+    /// Runs the real Game1 on a thread of its own for the whole test run. Tests hand it actions
+    /// that run inside its Update, wait for frames, and press the buttons of a virtual SDL pad.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        public const int A = 0, B = 1, X = 2, Back = 4, Start = 6, DPadUp = 11, DPadDown = 12, DPadLeft = 13, DPadRight = 14;
+        public const int LeftX = 0, LeftY = 1, RightX = 2, RightY = 3, TriggerLeft = 4, TriggerRight = 5;
+
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickAttachVirtual(int type, int naxes, int nbuttons, int nhats);
+        [DllImport("libSDL2-2.0.so.0")] static extern IntPtr SDL_JoystickOpen(int index);
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
+
+        static readonly FieldInfo shouldExit = typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        readonly ConcurrentQueue<Action> actions = new ConcurrentQueue<Action>();
+        readonly Thread thread;
+        IntPtr pad;
+        volatile bool closing;
+        Exception failure;
+
+        public MenuGameState.Game1 Game { get; private set; }
+        public int Frame { get; private set; }
+        /// <summary>
+        /// How many times the program asked to end; the shared game is kept running.
+        /// </summary>
+        public int ExitRequests { get; private set; }
+
+        public GameFixture()
+        {
+            ManualResetEventSlim ready = new ManualResetEventSlim();
+            thread = new Thread(() =>
+            {
+                try
+                {
+                    Game = new MenuGameState.Game1();
+                    pad = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
+                    Game.Components.Add(new Driver(this));
+                    ready.Set();
+                    Game.Run();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                    ready.Set();
+                }
+            });
+            thread.Start();
+            ready.Wait();
+            WaitFrames(10);
+        }
+
+        class Driver : GameComponent
+        {
+            readonly GameFixture fixture;
+
+            public Driver(GameFixture fixture) : base(fixture.Game)
+            {
+                this.fixture = fixture;
+                UpdateOrder = 1000;
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                if (!fixture.closing && (bool)shouldExit.GetValue(Game))
+                {
+                    shouldExit.SetValue(Game, false);
+                    fixture.ExitRequests++;
+                }
+                Action action;
+                while (fixture.actions.TryDequeue(out action))
+                    action();
+                fixture.Frame++;
+            }
+        }
+
+        /// <summary>
+        /// Runs a function inside the game's Update and returns its result.
+        /// </summary>
+        public T Run<T>(Func<T> function)
+        {
+            T result = default(T);
+            Exception error = null;
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            actions.Enqueue(() =>
+            {
+                try { result = function(); }
+                catch (Exception e) { error = e; }
+                done.Set();
+            });
+            if (!done.Wait(TimeSpan.FromSeconds(60)))
+                throw new TimeoutException("the game stopped updating", failure);
+            if (error != null)
+                throw new Exception("in the game's update", error);
+            return result;
+        }
+
+        public void Run(Action action)
+        {
+            Run(() => { action(); return 0; });
+        }
+
+        public void WaitFrames(int frames)
+        {
+            int until = Run(() => Frame) + frames;
+            while (Run(() => Frame) < until) { }
+        }
+
+        /// <summary>
+        /// Waits until the condition holds inside an update, at most the given number of frames.
+        /// </summary>
+        public bool WaitFor(Func<bool> condition, int frames = 600)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                if (Run(condition))
+                    return true;
+            }
+            return false;
+        }
+
+        public void Hold(int button, bool down)
+        {
+            Run(() => SDL_JoystickSetVirtualButton(pad, button, (byte)(down ? 1 : 0)));
+            WaitFrames(2);
+        }
+
+        public void Press(int button)
+        {
+            Hold(button, true);
+            Hold(button, false);
+        }
+
+        public void Axis(int axis, short value)
+        {
+            Run(() => SDL_JoystickSetVirtualAxis(pad, axis, value));
+            WaitFrames(2);
+        }
+
+        public void Dispose()
+        {
+            closing = true;
+            if (failure == null)
+            {
+                actions.Enqueue(() => Game.Exit());
+                thread.Join(TimeSpan.FromSeconds(20));
+            }
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
