@@ -77,6 +77,11 @@ namespace MenuGameState
                 Game2.SoundManagerMenu.Instance.PlaySound(Game2.SoundInMenu.select);
                 OnSelectEntry(selectedEntry, playerIndex);
             }
+
+            if (input.IsMenuCancel(ControllingPlayer, out playerIndex))
+            {
+                OnCancel(playerIndex);
+            }
         }
 
         protected virtual void OnSelectEntry(int entryIndex, PlayerIndex playerIndex)
