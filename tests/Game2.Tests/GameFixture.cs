@@ -28,12 +28,16 @@ namespace Game2.Tests
 
         readonly ConcurrentQueue<Action> actions = new ConcurrentQueue<Action>();
         readonly Thread thread;
-        IntPtr pad;
+        readonly IntPtr[] pads = new IntPtr[2];
         volatile bool closing;
         Exception failure;
 
         public MenuGameState.Game1 Game { get; private set; }
         public int Frame { get; private set; }
+        /// <summary>
+        /// The screens that the program opened on.
+        /// </summary>
+        public MenuGameState.GameScreen[] FirstScreens { get; private set; }
         /// <summary>
         /// How many times the program asked to end; the shared game is kept running.
         /// </summary>
@@ -47,7 +51,8 @@ namespace Game2.Tests
                 try
                 {
                     Game = new MenuGameState.Game1();
-                    pad = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
+                    for (int i = 0; i < pads.Length; i++)
+                        pads[i] = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
                     Game.Components.Add(new Driver(this));
                     ready.Set();
                     Game.Run();
@@ -61,6 +66,7 @@ namespace Game2.Tests
             thread.Start();
             ready.Wait();
             WaitFrames(10);
+            FirstScreens = Screens;
         }
 
         class Driver : GameComponent
@@ -132,22 +138,68 @@ namespace Game2.Tests
             return false;
         }
 
-        public void Hold(int button, bool down)
+        /// <summary>
+        /// Holds or releases a button of pad 0 (player one) or pad 1 (player two).
+        /// </summary>
+        public void Hold(int button, bool down, int pad = 0)
         {
-            Run(() => SDL_JoystickSetVirtualButton(pad, button, (byte)(down ? 1 : 0)));
+            Run(() => SDL_JoystickSetVirtualButton(pads[pad], button, (byte)(down ? 1 : 0)));
             WaitFrames(2);
         }
 
-        public void Press(int button)
+        public void Press(int button, int pad = 0)
         {
-            Hold(button, true);
-            Hold(button, false);
+            Hold(button, true, pad);
+            Hold(button, false, pad);
         }
 
-        public void Axis(int axis, short value)
+        public void Axis(int axis, short value, int pad = 0)
         {
-            Run(() => SDL_JoystickSetVirtualAxis(pad, axis, value));
+            Run(() => SDL_JoystickSetVirtualAxis(pads[pad], axis, value));
             WaitFrames(2);
+        }
+
+        public MenuGameState.GameScreen[] Screens
+        {
+            get { return Run(() => GameInfo.Instance.ScreenManager.GetScreens()); }
+        }
+
+        /// <summary>
+        /// Waits until the top screen is of the given type and active.
+        /// </summary>
+        public T WaitForScreen<T>(int frames = 600) where T : MenuGameState.GameScreen
+        {
+            Assert.True(WaitFor(() =>
+            {
+                MenuGameState.GameScreen[] screens = GameInfo.Instance.ScreenManager.GetScreens();
+                return screens.Length > 0 && screens[screens.Length - 1] is T &&
+                    screens[screens.Length - 1].ScreenState == MenuGameState.ScreenState.Active;
+            }, frames), "no active " + typeof(T).Name + " on top");
+            return (T)Screens[Screens.Length - 1];
+        }
+
+        /// <summary>
+        /// Starts over as the program starts: only the press-start screen.
+        /// </summary>
+        public MenuGameState.GameScreen PressStart()
+        {
+            Run(() =>
+            {
+                foreach (MenuGameState.GameScreen screen in GameInfo.Instance.ScreenManager.GetScreens())
+                    GameInfo.Instance.ScreenManager.RemoveScreen(screen);
+                GameInfo.Instance.ScreenManager.AddScreen(new MenuGameState.PressStartScreen(), null);
+            });
+            return WaitForScreen<MenuGameState.PressStartScreen>();
+        }
+
+        /// <summary>
+        /// From the press-start screen to the main menu with Start on player one's pad.
+        /// </summary>
+        public MenuGameState.GameScreen MainMenu()
+        {
+            PressStart();
+            Press(Start);
+            return WaitForScreen<MenuGameState.MainMenuScreen>();
         }
 
         public void Dispose()
