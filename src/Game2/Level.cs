@@ -64,11 +64,14 @@ namespace Game2
             // storage.
             spriteList = StorageManager.Instance.LoadLevel(this.levelId, nbOfPlayer);
 
-            // Live objectives are cleared before LoadLevel; subclasses fill them there together
-            // with the BCK copies that Reset restores from.
+            // Live objectives and their BCK copies are cleared before LoadLevel; subclasses fill
+            // both there, and Reset restores the live ones from the copies.
             GameInfo.Instance.ObjectivesId.Clear();
             GameInfo.Instance.ObjectivesName.Clear();
             GameInfo.Instance.ObjectivesPositions.Clear();
+            GameInfo.Instance.ObjectivesIdBCK.Clear();
+            GameInfo.Instance.ObjectivesNameBCK.Clear();
+            GameInfo.Instance.ObjectivesPositionsBCK.Clear();
 
             // LoadLevel is virtual and runs inside the base constructor, so an override runs
             // before the subclass constructor body and before playerList exists.
