@@ -212,7 +212,7 @@ namespace Game2
             // Previous state is saved before the new poll, so a press fires once, on the frame B
             // goes from up to down.
             oldGamePadState1 = currentGamePadState1;
-            currentGamePadState1 = GamePad.GetState(GameInfo.Instance.playingPlayers[0].Value);
+            currentGamePadState1 = GamePad.GetState(GameInfo.Instance.playingPlayers[0] ?? GameInfo.Instance.playingPlayers[1].Value);
 
             // The second pad is polled only with two players. Otherwise both of its states stay at
             // their defaults and the B check below never fires for it.
