@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -34,6 +36,7 @@ namespace Game2.Tests
 
         public MenuGameState.Game1 Game { get; private set; }
         public int Frame { get; private set; }
+        public string SaveFolder { get; private set; }
         /// <summary>
         /// The screens that the program opened on.
         /// </summary>
@@ -45,6 +48,9 @@ namespace Game2.Tests
 
         public GameFixture()
         {
+            // Saves go to a folder of this run, not the user's.
+            SaveFolder = Path.Combine(Path.GetTempPath(), "game2-tests-" + Environment.ProcessId);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", SaveFolder);
             ManualResetEventSlim ready = new ManualResetEventSlim();
             thread = new Thread(() =>
             {
@@ -193,6 +199,44 @@ namespace Game2.Tests
         }
 
         /// <summary>
+        /// Loads a mission the way the mission list does, behind the slow loading screen, for
+        /// player one or players one and two. Past the fourth mission it starts behind the trial
+        /// check: the test sets the paid state for that start, and sets trial mode back after.
+        /// </summary>
+        public MenuGameState.GameScreen StartMission(int map, int players = 1, Difficulty difficulty = Difficulty.Easy)
+        {
+            // The press-start screen sets up the storage that the menus after a mission use.
+            if (Run(() => StorageManager.Instance.saveGameData == null))
+                MainMenu();
+            Run(() =>
+            {
+                foreach (MenuGameState.GameScreen screen in GameInfo.Instance.ScreenManager.GetScreens())
+                    GameInfo.Instance.ScreenManager.RemoveScreen(screen);
+                Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode = map <= 3;
+                GameInfo.Instance.difficulty = difficulty;
+                StorageManager.Instance.LoadGame();
+                PlayerIndex?[] playing = { PlayerIndex.One, players == 2 ? PlayerIndex.Two : (PlayerIndex?)null };
+                MenuGameState.LoadingScreen.Load(GameInfo.Instance.ScreenManager, true, PlayerIndex.One,
+                    new GameplayScreen(map, players, playing, PlayerIndex.One));
+            });
+            MenuGameState.GameScreen gameplay = WaitForScreen<GameplayScreen>();
+            Run(() => Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode = true);
+            return gameplay;
+        }
+
+        /// <summary>
+        /// The mission that the gameplay screen on top plays.
+        /// </summary>
+        internal Level Level
+        {
+            get
+            {
+                return Run(() => (Level)typeof(GameplayScreen).GetField("level", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(GameInfo.Instance.ScreenManager.GetScreens().OfType<GameplayScreen>().Single()));
+            }
+        }
+
+        /// <summary>
         /// From the press-start screen to the main menu with Start on player one's pad.
         /// </summary>
         public MenuGameState.GameScreen MainMenu()
@@ -210,6 +254,8 @@ namespace Game2.Tests
                 actions.Enqueue(() => Game.Exit());
                 thread.Join(TimeSpan.FromSeconds(20));
             }
+            if (Directory.Exists(SaveFolder))
+                Directory.Delete(SaveFolder, true);
         }
     }
 

@@ -1,0 +1,100 @@
+using System.Linq;
+using MenuGameState;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Xunit;
+
+namespace Game2.Tests
+{
+    [Collection("Game")]
+    public class MissionFlowTests
+    {
+        readonly GameFixture game;
+
+        public MissionFlowTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        [Fact]
+        public void PauseResumesTheMissionAndQuitsToTheMainMenuWithItsSoundsStopped()
+        {
+            game.StartMission(0);
+            Helicopter helicopter = game.Level.PlayerList[0];
+            game.Press(GameFixture.A);
+            Assert.True(game.WaitFor(() => helicopter.helicoSoundInstance.State == SoundState.Playing, 600));
+            SoundEffectInstance engine = helicopter.helicoSoundInstance;
+
+            game.Press(GameFixture.Start);
+            game.WaitForScreen<PauseGameScreen>();
+            game.Press(GameFixture.A);
+            game.WaitForScreen<GameplayScreen>();
+
+            game.Press(GameFixture.Start);
+            game.WaitForScreen<PauseGameScreen>();
+            game.Press(GameFixture.DPadDown);
+            game.Press(GameFixture.A);
+            game.WaitForScreen<MainMenuScreen>();
+            game.WaitFrames(10);
+            Assert.NotEqual(SoundState.Playing, engine.State);
+        }
+    
+        [Fact]
+        public void ADestroyedHelicopterExplodesShowsTheFailedBannerAndTheMissionRestartsWithItsObjectives()
+        {
+            game.StartMission(1);
+            game.StartMission(0);
+            string[] objectives = game.Run(() => GameInfo.Instance.ObjectivesName.ToArray());
+            Helicopter helicopter = game.Level.PlayerList[0];
+            Vector2 start = game.Run(() => helicopter.geom.position);
+
+            game.Run(() => helicopter.life = 0);
+            Assert.True(game.WaitFor(() => GameInfo.Instance.levelFailed, 60));
+            Assert.True(game.Run(() => ParticleManager.Instance.explosionEmitter.Start1 && !helicopter.Active));
+
+            game.Press(GameFixture.A);
+            Assert.True(game.WaitFor(() => !GameInfo.Instance.levelFailed, 60));
+            Assert.True(game.WaitFor(() => helicopter.Active && Vector2.Distance(helicopter.geom.position, start) < 2, 120));
+            Assert.Equal(objectives, game.Run(() => GameInfo.Instance.ObjectivesName.ToArray()));
+        }
+
+        [Fact]
+        public void WinningAMissionSavesItsIdAndTheMissionListReadsItBack()
+        {
+            game.StartMission(1);
+            game.Run(() => GameInfo.Instance.levelCompleted = true);
+            game.Press(GameFixture.A);
+            game.WaitForScreen<ChooseMapScreen>();
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(game.SaveFolder, "helicohero", "helicohero.xml")));
+
+            // As after a restart: nothing in memory, the save file read again by the mission list.
+            game.Run(() => { StorageManager.Instance.loadGameData = null; StorageManager.Instance.tempLevelSave = 0; });
+            PlayerIndex?[] players = { PlayerIndex.One, null };
+            game.Run(() => GameInfo.Instance.ScreenManager.AddScreen(new ChooseMapScreen(PlayerIndex.One, players, 1), null));
+            Assert.Equal(2, game.Run(() => StorageManager.Instance.loadGameData.level));
+            Assert.Equal(2, game.Run(() => (int)typeof(ChooseMapScreen).GetField("mapChosen", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(GameInfo.Instance.ScreenManager.GetScreens().OfType<ChooseMapScreen>().Last())));
+        }
+
+        [Fact]
+        public void TheHudFollowsTheHelicopterAndBCyclesTheObjective()
+        {
+            game.StartMission(1);
+            Helicopter helicopter = game.Level.PlayerList[0];
+            game.Run(() => { helicopter.life = 42; helicopter.fuel = 37; });
+            game.WaitFrames(2);
+            Assert.Equal(42, game.Run(() => GameInfo.Instance.playerInfo[0].life));
+            Assert.True(game.Run(() => GameInfo.Instance.playerInfo[0].fuel == (int)helicopter.fuel && helicopter.fuel < 50));
+            game.Press(GameFixture.A);
+            game.Axis(GameFixture.RightY, -32767);
+            Assert.True(game.WaitFor(() => GameInfo.Instance.playerInfo[0].trustPercent > 0, 600));
+            game.Axis(GameFixture.RightY, 0);
+
+            int objectives = game.Run(() => GameInfo.Instance.ObjectivesName.Count);
+            Assert.True(objectives > 1);
+            int shown = game.Run(() => GameInfo.Instance.objective);
+            game.Press(GameFixture.B);
+            Assert.Equal((shown + 1) % objectives, game.Run(() => GameInfo.Instance.objective));
+        }
+    }
+}
