@@ -30,7 +30,7 @@ namespace Game2.Tests
 
         readonly ConcurrentQueue<Action> actions = new ConcurrentQueue<Action>();
         readonly Thread thread;
-        readonly IntPtr[] pads = new IntPtr[2];
+        readonly IntPtr[] pads = new IntPtr[3];
         volatile bool closing;
         Exception failure;
 
@@ -145,7 +145,7 @@ namespace Game2.Tests
         }
 
         /// <summary>
-        /// Holds or releases a button of pad 0 (player one) or pad 1 (player two).
+        /// Holds or releases a button of pad 0, 1 or 2 (players one, two and three).
         /// </summary>
         public void Hold(int button, bool down, int pad = 0)
         {
