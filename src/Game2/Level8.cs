@@ -139,6 +139,9 @@ namespace Game2
         public override void Reset()
         {
             this.peopleSaved = 0;
+            // Every survivor is put back below, so the count that VerifyVictory lowers at each
+            // unload starts again from all of them (Level9 inherits this Reset).
+            this.nbOfSurvivors = this.survivors.Count;
 
             Camera.Instance.Position = new Vector2(6000, 1030);
 
