@@ -272,7 +272,6 @@ namespace Game2
                     GameInfo.Instance.playerInfo[helicoId].objOnRope = false;
                     GameInfo.Instance.playerInfo[helicoId].placesLeft = 1;
                     GameInfo.Instance.playerInfo[helicoId].mass = 16;
-                    RemoveObjective();
                 }
             }
             // Delivery does not require the cannon to be lifted. The sounds play only on the first
