@@ -176,9 +176,10 @@ namespace Game2
 		/// </summary>
         public override void Reset()
         {
-            // Reset restores start positions and survivors but not nbOfSurvivors, which
+            // Reset restores start positions and survivors, and with them the count that
             // VerifyVictory reduces on delivery.
             peopleSaved = 0;
+            nbOfSurvivors = survivors.Count;
             Camera.Instance.Position = new Microsoft.Xna.Framework.Vector2(6000f, 1030f);
             for (int i = 0; i < 2; i++)
             {
