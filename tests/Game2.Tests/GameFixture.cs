@@ -57,8 +57,13 @@ namespace Game2.Tests
                 try
                 {
                     Game = new MenuGameState.Game1();
+                    // A virtual trigger at 0 reads half pulled: released is the bottom of its axis.
                     for (int i = 0; i < pads.Length; i++)
+                    {
                         pads[i] = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
+                        SDL_JoystickSetVirtualAxis(pads[i], TriggerLeft, short.MinValue);
+                        SDL_JoystickSetVirtualAxis(pads[i], TriggerRight, short.MinValue);
+                    }
                     Game.Components.Add(new Driver(this));
                     ready.Set();
                     Game.Run();
