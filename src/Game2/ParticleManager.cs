@@ -112,7 +112,7 @@ namespace Game2
             // strength as soon as the water hits it.
 
             // Smoke of the fires, 90 units above each fire, wider than the flames.
-            // (ForestFire.Update does not apply modifiers yet.)
+            // (ForestFire.Update does not apply the modifiers.)
             forestSmokeEmitter1 = AddForestFire(smokeTexture, 4f, 30, smokeRise, wind);
             forestSmokeEmitter2 = AddForestFire(smokeTexture, 4f, 30, smokeRise, wind);
             forestSmokeEmitter3 = AddForestFire(smokeTexture, 4f, 30, smokeRise, wind);
@@ -158,7 +158,7 @@ namespace Game2
 
             // Water drops: 2 s at up to 200 units/s (doubled by Particle) let the drops fall a few
             // hundred units below the bucket onto the fire (WaterDropEmitter.Update does not
-            // apply modifiers yet).
+            // apply the modifier).
             waterDropEmitter1 = new WaterDropEmitter(waterTexture, Vector2.Zero, 2f, 200);
             Add(waterDropEmitter1, waterFall);
             waterDropEmitter2 = new WaterDropEmitter(waterTexture, Vector2.Zero, 2f, 200);
