@@ -175,12 +175,12 @@ namespace Game2
 
         private void VerifyIfLevelCompleted(GameTime gameTime)
         {
+            // Failure overrides completion when both flags are set.
+            if (GameInfo.Instance.levelFailed)
+            { GameInfo.Instance.levelCompleted = false; }
+
             if (GameInfo.Instance.levelCompleted)
             {
-                // Failure overrides completion when both flags are set.
-                if (GameInfo.Instance.levelFailed)
-                { GameInfo.Instance.levelCompleted = false; }
-
                 timerEndLevel += (float)(gameTime.ElapsedGameTime.TotalSeconds);
                 GamePadState gamePadState = GamePad.GetState(controllingPlayer);
                 // The end screen lasts until A is pressed or 8 seconds have passed.

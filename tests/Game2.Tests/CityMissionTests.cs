@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -339,11 +340,19 @@ namespace Game2.Tests
             rescue(0, 3000);
             Assert.True(game.Run(() => level.peopleSaved == 1 && Player(0).placesLeft == 4));
 
-            // A hard landing destroys the helicopter; A restarts the mission.
-            Put((0, 5252, 1086 - 64 - 60));
-            Assert.True(game.WaitFor(() => Info.levelFailed && !Heli(0).Active, 120));
+            // With the last survivor aboard, a hard landing on the base pad destroys the helicopter
+            // as both land there: the failure wins, nothing is saved and A restarts the mission.
+            string save = Path.Combine(game.SaveFolder, "helicohero", "helicohero.xml");
+            string saved = File.Exists(save) ? File.ReadAllText(save) : null;
+            Land((0, 7900, 1121), (1, 8300, 1121));
+            Assert.True(game.WaitFor(() => !s[1].Active, 10));
+            Put((0, 7900, 1121 - 200), (1, 8300, 1121 - 200));
+            Assert.True(game.Run(() => !Heli(0).landed && !Heli(1).landed));
+            Put((0, 5252, 1086 - 64 - 60), (1, 6352, 1121 - 62));
+            Assert.True(game.WaitFor(() => Info.levelFailed && !Heli(0).Active && Heli(0).landedAtBase && Heli(1).landedAtBase && level.peopleSaved == 2, 120));
             game.Press(A);
-            Assert.True(game.WaitFor(() => !Info.levelFailed && Heli(0).Active && s[0].Active && Heli(0).landedAtBase, 60));
+            Assert.True(game.WaitFor(() => !Info.levelFailed && Heli(0).Active && s[0].Active && s[1].Active && Heli(0).landedAtBase, 60));
+            Assert.Equal(saved, File.Exists(save) ? File.ReadAllText(save) : null);
             Assert.Equal(new[] { "Base", "Victim 1", "Victim 2" }, game.Run(() => Info.ObjectivesName.ToArray()));
 
             rescue(0, 3000);
