@@ -295,8 +295,8 @@ namespace Game2
         }
 
         /// <summary>
-        /// This also switches off any fire whose strength has fallen to zero or below, and plays
-        /// the done sound once for it. Because that fire was still active during this pass, victory
+        /// This also switches off any fire whose strength has fallen to zero or below, removes its
+        /// objective and plays the done sound once for it. Because that fire was still active during this pass, victory
         /// is reported one frame later.
         /// </summary>
         private bool VerifyVictory()
@@ -318,6 +318,7 @@ namespace Game2
                     if (GameInfo.Instance.fireStrength[i] <= 0)
                     {
                         fireActive[i] = false;
+                        RemoveObjective(i);
                         SoundManagerInGame.Instance.PlaySound(SoundInGame.done);
                     }
                 }

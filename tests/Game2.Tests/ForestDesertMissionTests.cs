@@ -257,6 +257,7 @@ namespace Game2.Tests
             Assert.True(game.Run(() => ParticleManager.Instance.forestFireEmitter2.Start1 && ParticleManager.Instance.forestFireEmitter2.ParticleCount == 120));
 
             PutOut(18700, (fires[0] + fires[1]) / 2, 0, 1);
+            Assert.True(game.WaitFor(() => Left("Fire") == 0, 10));
             Land(() => GameInfo.Instance.levelCompleted);
         }
 
