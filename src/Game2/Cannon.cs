@@ -187,6 +187,7 @@ namespace Game2
             collideGround = false;
             onRope = false;
             fall = false;
+            gravity = 0f;
             Active = true;
             base.Reset();
         } 
@@ -233,7 +234,7 @@ namespace Game2
                 GameInfo.Instance.levelFailed = true;
                 collideGround = true;
 
-                // begin explosion, go away and tell the helicopter he has 1 place left and 16 of mass
+                // begin explosion, go away and tell the helicopter he has 1 place left and its empty mass
                 gravity = 0f;
                 fall = false;
                 onRope = false;
@@ -242,7 +243,7 @@ namespace Game2
                 GameInfo.Instance.playerInfo[helicoId].dropObj = false;
                 GameInfo.Instance.playerInfo[helicoId].objOnRope = false;
                 GameInfo.Instance.playerInfo[helicoId].placesLeft = 1;
-                GameInfo.Instance.playerInfo[helicoId].mass = 16;
+                GameInfo.Instance.playerInfo[helicoId].mass = GameInfo.Instance.playerInfo[helicoId].massEmpty;
                 ParticleManager.Instance.rocketSmokeExEmitter.Reset(geom.position, Vector2.Zero);
                 ParticleManager.Instance.rocketSmokeExEmitter.Start();
 
@@ -251,6 +252,8 @@ namespace Game2
 
                 // and this objctive to, but there is no need for telling it :'(
                 RemoveObjective();
+                // A broken cannon is not delivered by the same contact.
+                return;
             }
             else if ((geom2.collisionCategory == -1 || geom2.collisionCategory == 8) && lifted)
             {
@@ -258,7 +261,7 @@ namespace Game2
                 if (gravity < 3f)
                 {
                     // This is a gentle set-down. The cannon stays, and the helicopter gets its
-                    // place and mass of 16 back.
+                    // place and its empty mass back.
                     SoundManagerInGame.Instance.PlaySound(SoundInGame.buildinghit);
                     gravity = 0f;
                     fall = false;
@@ -266,12 +269,12 @@ namespace Game2
                     collideGround = true;
                     lifted = false;
                     // The new resting height becomes the reference for the next 50-unit lift test.
-                    originY = geom.position.Y - geom.height / 2 - geom2.height / 2;
+                    originY = geom.position.Y;
                     GameInfo.Instance.playerInfo[helicoId].lifted = false;
                     GameInfo.Instance.playerInfo[helicoId].dropObj = false;
                     GameInfo.Instance.playerInfo[helicoId].objOnRope = false;
                     GameInfo.Instance.playerInfo[helicoId].placesLeft = 1;
-                    GameInfo.Instance.playerInfo[helicoId].mass = 16;
+                    GameInfo.Instance.playerInfo[helicoId].mass = GameInfo.Instance.playerInfo[helicoId].massEmpty;
                 }
             }
             // Delivery does not require the cannon to be lifted. The sounds play only on the first

@@ -68,6 +68,7 @@ namespace Game2
             this.lifted = false;
             this.delivered = false;
             this.fall = false;
+            this.gravity = 0f;
             this.collideGround = false;
             base.Active = true;
         }
@@ -114,8 +115,9 @@ namespace Game2
                 }
                 if (this.fall)
                 {
-                    // Gravity grows by 0.1 per frame and is only reset on landing, so after about
-                    // 30 frames of fall it passes 3 and the next landing breaks the load.
+                    // Gravity grows by 0.1 per frame and is only reset on landing or a level reset,
+                    // so after about 30 frames of fall it passes 3 and the next landing breaks the
+                    // load.
                     base.geom.position += new Vector2(0f, this.gravity);
                     this.gravity += 0.1f;
                 }
@@ -166,7 +168,7 @@ namespace Game2
 
         /// <summary>
         /// Handles three outcomes in order: hooking by a rope end, breaking or resting on landing,
-        /// then delivery checks, which run even after a hook or landing.
+        /// then delivery checks, which run even after a hook or a soft landing, but not after a break.
         /// </summary>
         private void OnCollision(Geom geom1, Geom geom2)
         {
@@ -183,7 +185,7 @@ namespace Game2
                 && GameInfo.Instance.playerInfo[(geom2.tag as Mass).playerId].takeObj)
             {
                 SoundManagerInGame.Instance.PlaySound(SoundInGame.hook);
-                // Carrying adds 1 to the player's mass; landing or breaking sets it back to 16.
+                // Carrying adds 1 to the player's mass; landing or breaking sets it back to the empty mass.
                 GameInfo.Instance.playerInfo[(geom2.tag as Mass).playerId].mass += 1f;
                 GameInfo.Instance.playerInfo[(geom2.tag as Mass).playerId].objOnRope = true;
                 GameInfo.Instance.playerInfo[(geom2.tag as Mass).playerId].placesLeft = 0;
@@ -228,11 +230,13 @@ namespace Game2
                 GameInfo.Instance.playerInfo[this.helicoId].lifted = false;
                 // Frees the player's rope so another load can be hooked.
                 GameInfo.Instance.playerInfo[this.helicoId].placesLeft = 1;
-                GameInfo.Instance.playerInfo[this.helicoId].mass = 16f;
+                GameInfo.Instance.playerInfo[this.helicoId].mass = GameInfo.Instance.playerInfo[this.helicoId].massEmpty;
                 ParticleManager.Instance.rocketSmokeExEmitter.Reset(base.geom.position, Vector2.Zero);
                 ParticleManager.Instance.rocketSmokeExEmitter.Start();
                 base.Active = false;
                 base.RemoveObjective();
+                // A broken load is not delivered by the same contact.
+                return;
             }
             else
             {
@@ -246,14 +250,13 @@ namespace Game2
                     this.onRope = false;
                     this.collideGround = true;
                     this.lifted = false;
-                    // originY is set from the load's position minus half its own height and half
-                    // the height of what it landed on.
-                    this.originY = (base.geom.position.Y - (((float)base.geom.height) / 2f)) - (((float)geom2.height) / 2f);
+                    // originY is set from the load's position where it rests.
+                    this.originY = base.geom.position.Y;
                     GameInfo.Instance.playerInfo[this.helicoId].dropObj = false;
                     GameInfo.Instance.playerInfo[this.helicoId].objOnRope = false;
                     GameInfo.Instance.playerInfo[this.helicoId].lifted = false;
                     GameInfo.Instance.playerInfo[this.helicoId].placesLeft = 1;
-                    GameInfo.Instance.playerInfo[this.helicoId].mass = 16f;
+                    GameInfo.Instance.playerInfo[this.helicoId].mass = GameInfo.Instance.playerInfo[this.helicoId].massEmpty;
                 }
             }
             if (geom2.collisionCategory == -1)

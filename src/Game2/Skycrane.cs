@@ -181,9 +181,8 @@ namespace Game2
                         GameInfo.Instance.playerInfo[playerId].lifted = false;
                         GameInfo.Instance.playerInfo[playerId].objOnRope = false;
                         GameInfo.Instance.playerInfo[playerId].placesLeft = 1;
-                        // Resets mass to the normal-difficulty empty value of 16, not to
-                        // massEmpty.
-                        GameInfo.Instance.playerInfo[playerId].mass = 16;
+                        // Resets mass to the empty value.
+                        GameInfo.Instance.playerInfo[playerId].mass = GameInfo.Instance.playerInfo[playerId].massEmpty;
                     }
                     else if (GameInfo.Instance.playerInfo[playerId].objOnRope == false)
                     {

@@ -317,7 +317,8 @@ namespace Game2.Tests
             TakeOff();
             Hook(m[0]);
             Carry(1102, 830);
-            Assert.True(game.Run(() => m[0].delivered));
+            // Set down, the load leaves the Skycrane at its empty mass, 15 on easy.
+            Assert.True(game.Run(() => m[0].delivered && Player(0).mass == 15));
             Hook(m[1]);
             Carry(1102, 766);
             Assert.True(game.Run(() => m[1].delivered));

@@ -131,9 +131,10 @@ namespace Game2.Tests
         Vector2[] Hang() => game.Run(() => helis.Select((h, i) => players[i].ropePosition - h.geom.position).ToArray());
 
         /// <summary>
-        /// Player i lets the rope end down onto the 64 px high cargo with X pressed, and lifts it.
+        /// Player i lets the rope end down onto the 64 px high cargo with X pressed, and lifts it
+        /// 2 px a frame until it counts as lifted; gives how far it rose.
         /// </summary>
-        void Hook(int i, Vector2 cargo)
+        float Hook(int i, Vector2 cargo)
         {
             float top = cargo.Y - 32;
             at[i] = new Vector2(cargo.X, top - 30) - Hang()[i];
@@ -143,8 +144,50 @@ namespace Game2.Tests
             game.Press(GameFixture.X, i);
             Assert.True(Hover(() => players[i].objOnRope, 60));
             game.Axis(GameFixture.TriggerLeft, Released, i);
-            at[i] -= new Vector2(0, 80);
-            Assert.True(Hover(() => players[i].lifted, 60));
+            for (int up = 0; up < 50 && !game.Run(() => players[i].lifted); up++)
+            {
+                at[i] -= new Vector2(0, 2);
+                Hover(() => false, 1);
+            }
+            Assert.True(game.Run(() => players[i].lifted));
+            return cargo.Y - 32 - game.Run(() => players[i].ropePosition.Y);
+        }
+
+        /// <summary>
+        /// A restarts the failed mission. Once the ropes have swung back still under the
+        /// helicopters on their pads, they are let down again.
+        /// </summary>
+        void Restart()
+        {
+            game.Press(GameFixture.A);
+            Assert.True(game.WaitFor(() => !GameInfo.Instance.levelFailed && helis.All(h => h.Active), 60));
+            at = new Vector2?[helis.Length];
+            Vector2[] hang = Hang();
+            for (int still = 0, frame = 0; still < 30; frame++)
+            {
+                Assert.True(frame < 1200);
+                game.WaitFrames(1);
+                Vector2[] now = Hang();
+                still = now.Zip(hang, Vector2.Distance).Max() < 0.5f ? still + 1 : 0;
+                hang = now;
+            }
+            LowerRopes(160);
+        }
+
+        /// <summary>
+        /// Player one hooks the cargo, drops it from high up with X and is destroyed while it
+        /// falls; the mission restarts.
+        /// </summary>
+        void DropAndRestart(Vector2 cargo)
+        {
+            Hook(0, cargo);
+            at[0] -= new Vector2(0, 800);
+            Hover(() => false, 30);
+            game.Press(GameFixture.X);
+            Hover(() => false, 40);
+            game.Run(() => helis[0].life = 0);
+            Assert.True(Hover(() => GameInfo.Instance.levelFailed, 60));
+            Restart();
         }
 
         void Carry(int i, float x, float surface) => at[i] = new Vector2(x, surface - 20 - 64) - Hang()[i]; // 20 px over it
@@ -235,8 +278,23 @@ namespace Game2.Tests
             SpriteData[] layout = Layout(11, 1, Difficulty.Hard);
             Vector2[] materials = Placed(layout, "material"), palettes = Placed(layout, "palette");
             Assert.Equal(materials, Objectives("Material"));
+            Material first = game.Run(() => GameInfo.Instance.DrawableComponentList.OfType<Material>()
+                .OrderBy(d => Vector2.Distance(d.geom.position, materials[0])).First());
 
+            // Dropped from 100 px, the load breaks on the palette: the mission fails, nothing is
+            // delivered.
             LowerRopes(160);
+            Hook(0, materials[0]);
+            Carry(0, palettes[0].X, palettes[0].Y - 8 - 80);
+            FlyTo();
+            game.Press(GameFixture.X);
+            Assert.True(Hover(() => GameInfo.Instance.levelFailed && !first.Active, 120));
+            Hover(() => false, 10);
+            Assert.False(game.Run(() => first.delivered));
+            Restart();
+            // A load that was falling at the restart falls from rest on its next drop.
+            DropAndRestart(materials[0]);
+
             for (int m = 0; m < 2; m++)
             {
                 Hook(0, materials[m]);
@@ -244,6 +302,7 @@ namespace Game2.Tests
                 FlyTo();
                 game.Press(GameFixture.X);
                 Assert.True(Hover(() => Left("Material") == 1 - m, 60));
+                Assert.False(game.Run(() => GameInfo.Instance.levelFailed));
             }
             Land(() => GameInfo.Instance.levelCompleted);
         }
@@ -341,6 +400,8 @@ namespace Game2.Tests
             Assert.Equal(cannons, Objectives("Cannon"));
 
             LowerRopes(160);
+            // A cannon that was falling at the restart falls from rest on its next drop.
+            DropAndRestart(cannons[0]);
             at[1] = cannons[1] - new Vector2(0, 300);
             Hook(0, cannons[0]);
             Hook(1, cannons[1]);
@@ -348,13 +409,18 @@ namespace Game2.Tests
             Carry(0, zones[0].X - 300, 1094);
             Carry(1, zones[1].X + 40, zones[1].Y - 8);
             FlyTo();
+            // Dropping the cannon, and setting it down, leave the Skycrane at its empty mass, 15
+            // on easy.
             game.Press(GameFixture.X, 0);
+            Assert.Equal(15, game.Run(() => players[0].mass));
             game.Press(GameFixture.X, 1);
             Assert.True(Hover(() => Left("Cannon") == 1, 60));
             Hover(() => false, 30);
             Assert.Single(Objectives("Cannon 1"));
+            Assert.True(game.Run(() => !GameInfo.Instance.levelFailed && players.All(p => p.mass == 15)));
 
-            Hook(0, Objectives("Cannon 1")[0]);
+            // Set down on the ground, the cannon counts as lifted 50 px above where it rests.
+            Assert.InRange(Hook(0, Objectives("Cannon 1")[0]), 49, 58);
             Carry(0, zones[0].X, zones[0].Y - 8);
             FlyTo();
             game.Press(GameFixture.X, 0);
