@@ -20,14 +20,14 @@ namespace Game2
 
         public SpriteList Load()
         {
-            System.IO.TextReader textReader = new System.IO.StreamReader("..\\..\\..\\XMLData\\level.xml");
+            using System.IO.TextReader textReader = new System.IO.StreamReader("..\\..\\..\\XMLData\\level.xml");
 
             XmlReaderSettings settings = new XmlReaderSettings();
             // DTD processing is refused and no resolver is set, so the loaded XML cannot pull in
             // external entities or files.
             settings.ProhibitDtd = true;
             settings.XmlResolver = null;
-            XmlReader xmlReader = XmlReader.Create(textReader, settings);
+            using XmlReader xmlReader = XmlReader.Create(textReader, settings);
 
             SpriteList spriteList = (SpriteList)serializer.Deserialize(xmlReader);
 

@@ -63,9 +63,8 @@ namespace Game2
             sprite = s;
             string p = reader.GetAttribute("position");
             string[] temp = p.Split('/');
-            // Position parts must be whole numbers; a fractional value written by WriteXml would
-            // make Int32.Parse throw.
-            position = new Vector2(position.X = Int32.Parse(temp[0]), position.Y = Int32.Parse(temp[1]));
+            // Position parts are read as WriteXml writes them, fractional values included.
+            position = new Vector2(position.X = float.Parse(temp[0]), position.Y = float.Parse(temp[1]));
             string r = reader.GetAttribute("rotation");
             // Rotation and scale are parsed with the current culture, so files must use that
             // culture's decimal separator.

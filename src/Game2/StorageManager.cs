@@ -243,8 +243,8 @@ namespace Game2
         /// <returns></returns>
         public bool FileExist(string fileName)
         {
-            // This needs saveDevice set; after a cancel or disconnect it is null.
-            return saveDevice.FileExists(fileName);
+            // After a cancel or disconnect saveDevice is null, and no file exists.
+            return saveDevice != null && saveDevice.FileExists(fileName);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -228,6 +229,12 @@ namespace Game2.Tests
                         Assert.Equal(Regex.Matches(File.ReadAllText(file), "<Sprite ").Count, layout.Length);
                         Assert.True(layout.Count(s => s.sprite == "helipad") >= nbOfPlayers, file);
                     }
+
+            // A sprite written at a fractional position reads back where it was.
+            XmlSerializer serializer = new XmlSerializer(typeof(SpriteList));
+            StringWriter written = new StringWriter();
+            serializer.Serialize(written, new SpriteList { Sprites = new[] { new SpriteData("Level1", "helipad", new Vector2(10.5f, 20.25f), 0, 1, 255, 255, true, false) } });
+            Assert.Equal(new Vector2(10.5f, 20.25f), ((SpriteList)serializer.Deserialize(new StringReader(written.ToString()))).Sprites[0].position);
         }
 
         [Fact]
