@@ -230,7 +230,7 @@ namespace Game2
             // Fades in by 0.01 per frame until it reaches the configured sound volume, for example
             // 100 frames from 0 to 1.0.
             if (GameInfo.Instance.numberOfPlayer != 0 && engineStarted  && helicoSoundInstance.Volume < GameInfo.Instance.soundVolume)
-                helicoSoundInstance.Volume += 0.01f;
+                helicoSoundInstance.Volume = MathHelper.Min(helicoSoundInstance.Volume + 0.01f, GameInfo.Instance.soundVolume);
 
             if (engineStarted)
                 helicoSoundInstance.Play();

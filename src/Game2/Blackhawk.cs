@@ -134,7 +134,7 @@ namespace Game2
 
             if (GameInfo.Instance.numberOfPlayer != 0 && this.engineStarted == true && this.helicoSoundInstance.Volume < GameInfo.Instance.soundVolume)
             {
-                this.helicoSoundInstance.Volume += 0.01f;
+                this.helicoSoundInstance.Volume = MathHelper.Min(this.helicoSoundInstance.Volume + 0.01f, GameInfo.Instance.soundVolume);
             }
 
             if (engineStarted == true)

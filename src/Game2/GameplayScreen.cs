@@ -170,20 +170,21 @@ namespace Game2
         #region Public Methods
 
         /// <summary>
-        /// Polls all four gamepads directly rather than only the players in the game, so Start on
-        /// any pad pauses and that pad controls the pause screen.
+        /// Reads all four gamepads rather than only the players in the game, so Start on any pad
+        /// pauses and that pad controls the pause screen.
         /// </summary>
         public override void HandleInput(InputState input)
         {
             for (int i = 0; i < 4; ++i) // 0 = player one, 1 = player two , 2 = player three, 3 = player four
             {
-                // IsButtonDown is checked without any edge detection, so a held Start is seen
-                // again on later frames.
-                if (GamePad.GetState((PlayerIndex)i).IsButtonDown(Buttons.Start))
+                // Only the frame Start goes down counts, so a held Start is not seen again on
+                // later frames, and one pause screen is pushed even when two pads press at once.
+                if (input.CurrentGamePadStates[i].IsButtonDown(Buttons.Start) && input.LastGamePadStates[i].IsButtonUp(Buttons.Start))
                 {
                     SoundManagerMenu.Instance.PlaySound(SoundInMenu.select);
                     GameInfo.Instance.pause = true;
                     ScreenManager.AddScreen(new PauseGameScreen(), (PlayerIndex)i);
+                    break;
                 }
             }
         }

@@ -344,7 +344,7 @@ namespace Game2
             {
 
                 if (geom.velocity.X > 2 || geom.velocity.Y > 1.5 || geom.velocity.X < -2 || geom.velocity.Y < -1.5)
-                    life -= Math.Abs(geom.velocity.X * 15 + geom.velocity.Y * 15);
+                    life -= Math.Abs(geom.velocity.X * 15) + Math.Abs(geom.velocity.Y * 15);
 
 
                 touchGround = true;
@@ -791,8 +791,8 @@ namespace Game2
             // sea contact costs 30 life.
             if (((geom1.rectangle.Top + 40 > geom2.rectangle.Top
                 && geom2.collisionCategory != (int)CollisionCategory.sea
-                && geom2.collisionCategory < (Int32)CollisionCategory.multiplicator1
-                || geom2.collisionCategory > (Int32)CollisionCategory.multiplicator6)
+                && (geom2.collisionCategory < (Int32)CollisionCategory.multiplicator1
+                || geom2.collisionCategory > (Int32)CollisionCategory.multiplicator6))
                 && (!geom2.name.StartsWith("destroyer") && geom2.collisionCategory != (int)CollisionCategory.owner))
                 || (geom1.rectangle.Top > geom2.rectangle.Top && geom2.collisionCategory == (int)CollisionCategory.sea))
                 life = 0;

@@ -271,11 +271,11 @@ namespace Game2
         {
             helicoSoundInstance.Pitch = trustPitch;
 
-            // Volume climbs 0.01 per update toward soundVolume. Reaching 1.0 from 0 takes 100
+            // Volume climbs 0.01 per update up to soundVolume. Reaching 1.0 from 0 takes 100
             // updates.
             if (GameInfo.Instance.numberOfPlayer != 0 && engineStarted && helicoSoundInstance.Volume < GameInfo.Instance.soundVolume)
             {
-                helicoSoundInstance.Volume += 0.01f;
+                helicoSoundInstance.Volume = MathHelper.Min(helicoSoundInstance.Volume + 0.01f, GameInfo.Instance.soundVolume);
             }
             if (engineStarted)
             {

@@ -142,7 +142,7 @@ namespace Game2
                     engineStarted == true &&
                     helicoSoundInstance.Volume < GameInfo.Instance.soundVolume)
             {
-                helicoSoundInstance.Volume += 0.01f;
+                helicoSoundInstance.Volume = MathHelper.Min(helicoSoundInstance.Volume + 0.01f, GameInfo.Instance.soundVolume);
             }
 
             if (engineStarted == true)

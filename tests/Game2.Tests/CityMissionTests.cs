@@ -215,6 +215,13 @@ namespace Game2.Tests
             game.Axis(RightY, Down);
             Assert.True(game.Run(() => h.landedAtBase && h.life > 98 && Math.Abs(h.geom.position.X - 2626) < 1));
             Assert.True(game.WaitFor(() => Info.levelCompleted, 10));
+
+            // A touchdown at 3 a frame down and 3 back costs 15 life for each of them.
+            Put((0, 2626, 1086 - 200));
+            float life = game.Run(() => h.life);
+            game.Run(() => { h.geom.position = new Vector2(2626, 1086 - 66); h.geom.velocity = new Vector2(-3, 3); });
+            Assert.True(game.WaitFor(() => h.landed, 10));
+            Assert.InRange(game.Run(() => life - h.life), 88, 96);
         }
 
         [Fact]

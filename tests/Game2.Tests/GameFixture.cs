@@ -150,11 +150,16 @@ namespace Game2.Tests
         }
 
         /// <summary>
-        /// Holds or releases a button of pad 0, 1 or 2 (players one, two and three).
+        /// Holds or releases a button of pad 0, 1 or 2 (players one, two and three), or of several
+        /// pads in the same frame.
         /// </summary>
-        public void Hold(int button, bool down, int pad = 0)
+        public void Hold(int button, bool down, params int[] pad)
         {
-            Run(() => SDL_JoystickSetVirtualButton(pads[pad], button, (byte)(down ? 1 : 0)));
+            Run(() =>
+            {
+                foreach (int p in pad.Length == 0 ? new[] { 0 } : pad)
+                    SDL_JoystickSetVirtualButton(pads[p], button, (byte)(down ? 1 : 0));
+            });
             WaitFrames(2);
         }
 

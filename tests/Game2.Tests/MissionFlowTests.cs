@@ -19,14 +19,36 @@ namespace Game2.Tests
         [Fact]
         public void PauseResumesTheMissionAndQuitsToTheMainMenuWithItsSoundsStopped()
         {
+            // At full sound volume the engine fades in up to 1 and no further.
+            game.Run(() => GameInfo.Instance.soundVolume = 1f);
             game.StartMission(0);
             Helicopter helicopter = game.Level.PlayerList[0];
             game.Press(GameFixture.A);
             Assert.True(game.WaitFor(() => helicopter.helicoSoundInstance.State == SoundState.Playing, 600));
             SoundEffectInstance engine = helicopter.helicoSoundInstance;
+            Assert.True(game.WaitFor(() => engine.Volume == 1f, 200));
+            game.WaitFrames(10);
+            Assert.Equal(1f, game.Run(() => engine.Volume));
+            game.Run(() => GameInfo.Instance.soundVolume = 0.5f);
 
             game.Press(GameFixture.Start);
             game.WaitForScreen<PauseGameScreen>();
+            game.Press(GameFixture.A);
+            game.WaitForScreen<GameplayScreen>();
+
+            // Start resumes too; held on, it does not pause again. Start on two pads at once
+            // opens one pause screen.
+            game.Press(GameFixture.Start);
+            game.WaitForScreen<PauseGameScreen>();
+            game.Hold(GameFixture.Start, true);
+            game.WaitForScreen<GameplayScreen>();
+            game.WaitFrames(10);
+            Assert.Empty(game.Screens.OfType<PauseGameScreen>());
+            game.Hold(GameFixture.Start, false);
+            game.Hold(GameFixture.Start, true, 0, 1);
+            game.Hold(GameFixture.Start, false, 0, 1);
+            game.WaitForScreen<PauseGameScreen>();
+            Assert.Single(game.Screens.OfType<PauseGameScreen>());
             game.Press(GameFixture.A);
             game.WaitForScreen<GameplayScreen>();
 
