@@ -39,15 +39,13 @@ namespace Game2
         // methods
         public override void ChangeLifeTime(float lifeTime)
         {
-            // particleCount is never set by this class, so these loops depend on the base class
-            // value.
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
                 particles[i].LifeTime = lifeTime;
         }
 
         public override void ChangePosition(Vector2 position)
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
                 particles[i].Position = position;
         }
 
@@ -117,9 +115,10 @@ namespace Game2
                 }
                 else
                 {
-                    // Removing at i skips the next particle for this frame.
+                    // Removing at i shifts the next particle into i, so i steps back to visit it.
                     particles.RemoveAt(i);
                     k = particles.Count;
+                    i--;
                 }
             }
             if (particles.Count == 0)

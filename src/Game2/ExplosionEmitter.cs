@@ -57,15 +57,13 @@ namespace Game2
         // methods
         public override void ChangeLifeTime(float lifeTime)
         {
-            // Indexes by particleCount rather than particles.Count, so it expects the list to hold
-            // at least that many particles.
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
                 particles[i].LifeTime = lifeTime;
         }
 
         public override void ChangePosition(Vector2 position)
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
                 particles[i].Position = position;
         }
 
@@ -104,10 +102,11 @@ namespace Game2
                     }
                     else
                     {
-                        // RemoveAt shifts the next particle into slot i, and the loop then
-                        // advances past it, so that one is not updated this frame.
+                        // RemoveAt shifts the next particle into slot i, so i steps back to
+                        // update it this frame.
                         particles.RemoveAt(i);
                         k = particles.Count;
+                        i--;
                     }
 
                     

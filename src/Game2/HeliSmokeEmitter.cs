@@ -37,7 +37,7 @@ namespace Game2
         /// <param name="lifeTime"></param>
         public override void ChangeLifeTime(float lifeTime)
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
             {
                 particles[i].LifeTime = lifeTime;
             }
@@ -49,7 +49,7 @@ namespace Game2
         /// <param name="position"></param>
         public override void ChangePosition(Vector2 position)
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
             {
                 particles[i].Position = position;
             }
@@ -89,14 +89,14 @@ namespace Game2
 
             particles.Add(new Particle(lifeTime, position, orientation, Color.White, 1f));
 
-            // The angle is drawn as an integer up to 2π·1000 and divided by 1000; the division is
-            // integer division, so Rotation gets whole radians 0 to 6.
+            // The angle is drawn as an integer up to 2π·1000 and divided by 1000, so Rotation gets
+            // a random angle from 0 to 2π.
             float rotationCap = MathHelper.Pi * 2 * 1000;
 
             // k indexes the particle just added, so it must equal particles.Count before the Add;
             // Update resets it after removals.
             particles[k].Age = 0;
-            particles[k].Rotation = random.Next((int)rotationCap) / 1000;
+            particles[k].Rotation = random.Next((int)rotationCap) / 1000f;
             particles[k].Velocity = orientation;
             // Speed is a random integer in [MaxRadius-10, MaxRadius); MaxRadius must be above 10
             // for Random.Next to accept the range.
@@ -145,10 +145,11 @@ namespace Game2
                 }
                 else
                 {
-                    // After RemoveAt the next particle shifts into index i and is not visited
-                    // until the next frame.
+                    // After RemoveAt the next particle shifts into index i, so i steps back to
+                    // visit it.
                     particles.RemoveAt(i);
                     k = particles.Count;
+                    i--;
                 }
             }
 

@@ -60,9 +60,8 @@ namespace Game2
             age += elapsed;
             // Opacity falls linearly from 1 at birth to 0 at lifeTime; at age 1.5 of 3 it is 0.5.
             opacity = (1 - (age / lifeTime));
-            // The Vector4 constructor takes 0 to 1 components, so passing the 0 to 255 byte
-            // channels clamps them to full; only the alpha from opacity varies.
-            color = new Color(new Vector4(color.R, color.G, color.B, opacity));
+            // The colour keeps its 0 to 1 channels; only the alpha from opacity varies.
+            color = new Color(new Vector4(color.ToVector3(), opacity));
         }
         /// <summary>
         /// Méthode d'affichage de la particule.

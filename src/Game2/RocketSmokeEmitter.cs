@@ -22,7 +22,7 @@ namespace Game2
 
         public override void ChangeLifeTime(float lifeTime)
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
             {
                 this.particles[i].LifeTime = lifeTime;
             }
@@ -30,7 +30,7 @@ namespace Game2
 
         public override void ChangePosition(Vector2 position)
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
             {
                 this.particles[i].Position = position;
             }
@@ -64,8 +64,8 @@ namespace Game2
             // k is taken as the index of the particle just added; that holds only while k equals
             // the count before the Add.
             particles[k].Age = 0;
-            // Integer division by 1000 gives whole radians between 0 and 6.
-            particles[k].Rotation = random.Next((int)maxRotation) / 1000; ;
+            // Division by 1000 gives a random angle between 0 and 2π.
+            particles[k].Rotation = random.Next((int)maxRotation) / 1000f; ;
             particles[k].Velocity = orientation;
             particles[k].Velocity *= random.Next(MaxRadius);
             k++;
@@ -96,10 +96,11 @@ namespace Game2
                 }
                 else
                 {
-                    // After a removal, index i now holds the next particle, which is skipped this
-                    // frame. k is resynced to the count.
+                    // After a removal, index i now holds the next particle, so i steps back to
+                    // visit it. k is resynced to the count.
                     particles.RemoveAt(i);
                     k = particles.Count;
+                    i--;
                 }
             }
             // The emitter stops once every particle has expired.

@@ -31,7 +31,7 @@ namespace Game2
 
         public override void ChangeLifeTime(float lifeTime)
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
             {
                 particles[i].LifeTime = lifeTime;
             }
@@ -39,7 +39,7 @@ namespace Game2
 
         public override void ChangePosition(Vector2 position)
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
             {
                 particles[i].Position = position;
             }
@@ -54,27 +54,25 @@ namespace Game2
         private void AddParticle()
         {
             // A new direction is picked at random within plus or minus 15 degrees (0.2617994 rad)
-            // of the current orientation, then negated. The result is stored back, so each
-            // particle's direction feeds into the next.
+            // of the orientation, then negated.
             Vector2 orient3 = Vector2.Normalize(Rotate(orientation, -0.2617994f));
             Vector2 orient4 = Vector2.Normalize(Rotate(orientation, 0.2617994f));
             float x = orient3.X * 1000;
             float w = orient4.X * 1000;
             float y = orient3.Y * 1000;
             float h = orient4.Y * 1000;
-            orientation = -Vector2.Normalize(RandomVector((int)x, (int)w, (int)y, (int)h));
+            Vector2 direction = -Vector2.Normalize(RandomVector((int)x, (int)w, (int)y, (int)h));
 
             particles.Add(new Particle(lifeTime, position,
-            orientation,
+            direction,
             Color.White, 1f));
 
 
-            // Rotation is a random whole number from 0 to 6, because the division by 1000 is done
-            // on integers.
+            // Rotation is a random angle from 0 to 2π in steps of 0.001.
             float time = (float)(2 * Math.PI) * 1000.0f;
             particles[k].Age = 0;
-            particles[k].Rotation = random.Next((int)time) / 1000;
-            particles[k].Velocity = orientation;
+            particles[k].Rotation = random.Next((int)time) / 1000f;
+            particles[k].Velocity = direction;
             // Speed is a random integer from MaxRadius - 10 up to MaxRadius - 1.
             particles[k].Velocity *= random.Next(MaxRadius - 10, MaxRadius);
             k++;
@@ -106,11 +104,12 @@ namespace Game2
                 }
                 else
                 {
-                    // Removing an item while going forward skips the next particle for this frame.
+                    // Removing an item shifts the next particle into i, so i steps back to visit it.
                     // k is kept equal to Count, so AddParticle's index points at the newly added
                     // particle.
                     particles.RemoveAt(i);
                     k = particles.Count;
+                    i--;
                 }
             }
             if (particles.Count == 0)

@@ -31,13 +31,13 @@ namespace Game2
 
         public override void ChangeLifeTime(float lifeTime)
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
                 particles[i].LifeTime = lifeTime;
         }
 
         public override void ChangePosition(Vector2 position)
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
                 particles[i].Position = position;
         }
 
@@ -80,8 +80,8 @@ namespace Game2
             // k points at the particle just added. This relies on k equalling the particle count
             // before Add.
             particles[k].Age = 0;
-            // Integer division, so the rotation is a whole number from 0 to 6.
-            particles[k].Rotation = (random.Next((int)maxAngularVelocity) / 1000);
+            // A random angle from 0 to 2π in steps of 0.001.
+            particles[k].Rotation = (random.Next((int)maxAngularVelocity) / 1000f);
             particles[k].Velocity = orientation;
             particles[k].Velocity *= random.Next(MaxRadius);
             k++;
@@ -122,6 +122,7 @@ namespace Game2
                     // element.
                     particles.RemoveAt(i);
                     k = particles.Count;
+                    i--;
                 }
             }
 

@@ -32,7 +32,7 @@ namespace Game2
 
         public override void ChangeLifeTime(float lifeTime)
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
             {
                 particles[i].LifeTime = lifeTime;
             }
@@ -40,7 +40,7 @@ namespace Game2
 
         public override void ChangePosition(Vector2 position)    //permet de changer la position de l'emetteur
         {
-            for (int i = 0; i < particleCount; i++)
+            for (int i = 0; i < particles.Count; i++)
             {
                 particles[i].Position = position;
             }
@@ -64,14 +64,13 @@ namespace Game2
             float rightY = right.Y * 1000;
             // The random vector is built from the fan edges scaled by 1000, since RandomVector
             // takes integers.
-            orientation = -Vector2.Normalize(RandomVector((int)leftX, (int)rightX, (int)leftY, (int)rightY));
-            particles.Add(new Particle(lifeTime, position, orientation, random.Next(360), Color.White, 1f));
+            Vector2 direction = -Vector2.Normalize(RandomVector((int)leftX, (int)rightX, (int)leftY, (int)rightY));
+            particles.Add(new Particle(lifeTime, position, direction, random.Next(360), Color.White, 1f));
             float PI2 = MathHelper.TwoPi * 1000;
             particles[k].Age = 0;
-            // 2π is scaled by 1000 so the random integer can be mapped back to radians; the
-            // integer division drops the fraction.
-            particles[k].Rotation = random.Next((int)PI2) / 1000;
-            particles[k].Velocity = orientation;
+            // 2π is scaled by 1000 so the random integer can be mapped back to radians.
+            particles[k].Rotation = random.Next((int)PI2) / 1000f;
+            particles[k].Velocity = direction;
             particles[k].Velocity *= random.Next(MaxRadius);
             // Every drop gets a downward speed of at least 20.
             if (particles[k].Velocity.Y < 20)
@@ -110,10 +109,10 @@ namespace Game2
                 }
                 else
                 {
-                    // Removing at i shifts the next particle into i, which is then skipped until
-                    // the next frame.
+                    // Removing at i shifts the next particle into i, so i steps back to visit it.
                     particles.RemoveAt(i);
                     k = particles.Count;
+                    i--;
                 }
             }
 

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using MenuGameState;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -9,6 +11,9 @@ namespace Game2.Tests
     [Collection("Game")]
     public class MissionFlowTests
     {
+        static readonly FieldInfo particles = typeof(Emitter).GetField("particles", BindingFlags.NonPublic | BindingFlags.Instance);
+        static readonly FieldInfo particleColor = typeof(Particle).GetField("color", BindingFlags.NonPublic | BindingFlags.Instance);
+
         readonly GameFixture game;
 
         public MissionFlowTests(GameFixture game)
@@ -73,6 +78,11 @@ namespace Game2.Tests
             game.Run(() => helicopter.life = 0);
             Assert.True(game.WaitFor(() => GameInfo.Instance.levelFailed, 60));
             Assert.True(game.Run(() => ParticleManager.Instance.explosionEmitter.Start1 && !helicopter.Active));
+            // The explosion's particles keep their orange as they fade.
+            Color[] colors = game.Run(() => ((List<Particle>)particles.GetValue(ParticleManager.Instance.explosionEmitter))
+                .Select(p => (Color)particleColor.GetValue(p)).ToArray());
+            Assert.NotEmpty(colors);
+            Assert.All(colors, c => Assert.Equal(Color.Orange.ToVector3(), c.ToVector3()));
 
             game.Press(GameFixture.A);
             Assert.True(game.WaitFor(() => !GameInfo.Instance.levelFailed, 60));
