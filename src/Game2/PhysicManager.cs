@@ -77,6 +77,7 @@ namespace Game2
             {
                 geomList.Clear();
             }
+            nbOfGeoms = -1;
         }
 
         //-----------------------------------------------------------------
@@ -97,8 +98,8 @@ namespace Game2
         /// <param name="geom">geom to remove</param>
         public void RemoveGeom(Geom geom)
         {
-            nbOfGeoms--;
-            geomList.Remove(geom);
+            if (geomList.Contains(geom))
+                RemoveGeom(geomList.IndexOf(geom));
         }
         //-----------------------------------------------------------------
         /// <summary>
@@ -108,8 +109,15 @@ namespace Game2
         public void RemoveGeom(int geom)
         {
             nbOfGeoms--;
-            // RemoveAt shifts every later geom down one index.
+            // RemoveAt shifts every later geom down one index, so their ids and their rows and
+            // columns of the collision table move down with them; the last row and column clear.
+            for (int i = 0; i < geomList.Count; i++)
+                for (int j = 0; j < geomList.Count; j++)
+                    collisions[i, j] = i < geomList.Count - 1 && j < geomList.Count - 1
+                        && collisions[i < geom ? i : i + 1, j < geom ? j : j + 1];
             geomList.RemoveAt(geom);
+            for (int i = geom; i < geomList.Count; i++)
+                geomList[i].id = i;
         }
 
         //-----------------------------------------------------------------
@@ -185,7 +193,8 @@ namespace Game2
 
                 if (geomList[i].dispose)
                 {
-                    geomList.RemoveAt(i);
+                    RemoveGeom(i);
+                    i--;
                 }
             }
         }
@@ -333,7 +342,7 @@ namespace Game2
         /// <param name="id">Id of the geom to stop collision</param>
         public void Deactivate(int id)
         {
-            for (int i = 0; i < 200; i++)
+            for (int i = 0; i < collisions.GetLength(0); i++)
             {
                 // Row and column entries for id are both cleared, but the Colliding flags are left
                 // as they are.
