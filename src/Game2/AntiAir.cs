@@ -94,8 +94,9 @@ namespace Game2
 
                 if (!activeBulletList[i].Active)
                 {
-                    // Removing at i skips the following bullet for this frame.
+                    // Removing at i shifts the following bullet into i, so i steps back to it.
                     activeBulletList.RemoveAt(i);
+                    i--;
                 }
             }
 
@@ -238,12 +239,12 @@ namespace Game2
 
             if (life <= 0)
             {
-                // Removing while counting up skips every other bullet, so some bullets may stay in
-                // the list after death.
+                // Retires every bullet in flight, stepping back after each removal.
                 for (int i = 0; i < activeBulletList.Count; i++)
                 {
                     activeBulletList[i].Active = false;
                     activeBulletList.RemoveAt(i);
+                    i--;
                 }
 
                 // Death counts the kill, plays the tank explosion sound, deactivates the vehicle

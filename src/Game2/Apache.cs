@@ -262,6 +262,7 @@ namespace Game2
                 if (!activeRocketList[i].Active)
                 {
                     activeRocketList.RemoveAt(i);
+                    i--;
                 }
                 else
                 {
@@ -305,6 +306,7 @@ namespace Game2
                 if (!activeBulletList[i].Active)
                 {
                     activeBulletList.RemoveAt(i);
+                    i--;
                 }
                 else
                 {
@@ -337,6 +339,8 @@ namespace Game2
                             bullet.Reset(position, dir, geom.angle, side);
                             activeBulletList.Add(bullet);
                             timerShooting = 0f;
+                            shoot = true;
+                            shooting = true;
                             break;
                         }
                     }                    
@@ -348,8 +352,7 @@ namespace Game2
                 timerShooting = 301f;
             }
 
-            // shoot and shooting are never set in this class; when something sets them, the flash
-            // lasts about 50 ms.
+            // A fired bullet sets shoot and shooting; the flash lasts about 50 ms.
             if (shooting)
             {
                 timerShot += (float)gameTime.ElapsedGameTime.TotalMilliseconds;

@@ -149,6 +149,8 @@ namespace Game2
 					// Points the current objective at the last remaining entry, or -1 when the
 					// lists are empty.
 					GameInfo.Instance.objective = GameInfo.Instance.ObjectivesPositions.Count - 1;
+					// The next entry has moved into i, so i steps back to check it.
+					i--;
 				}
 			}
 		}

@@ -298,6 +298,7 @@ namespace Game2
                     GameInfo.Instance.ObjectivesName.RemoveAt(i);
                     GameInfo.Instance.ObjectivesPositions.RemoveAt(i);
                     GameInfo.Instance.objective = GameInfo.Instance.ObjectivesPositions.Count - 1;
+                    i--;
                 }
             }
         }
@@ -485,7 +486,7 @@ namespace Game2
                 SoundManagerInGame.Instance.PlaySound(SoundInGame.fire);
                 fireSoundPlaying = true;
             }
-            else if (Camera.Instance.Position.X < 2000 || Camera.Instance.Position.X > 3400 && fireSoundPlaying == true)
+            else if ((Camera.Instance.Position.X < 2000 || Camera.Instance.Position.X > 3400) && fireSoundPlaying == true)
             {
                 fireSoundPlaying = false;
                 SoundManagerInGame.Instance.StopSound(SoundInGame.fire);

@@ -266,9 +266,8 @@ namespace Game2
 
         public void RemoveObjective(int id)
         {
-            // After RemoveAt the loop keeps going without stepping back, so the entry right after
-            // a match is not checked. The current objective index is set to the last remaining
-            // entry.
+            // After RemoveAt the loop steps back, so the entry right after a match is checked too.
+            // The current objective index is set to the last remaining entry.
             for (int i = 0; i < GameInfo.Instance.ObjectivesId.Count; i++)
             {
                 if (GameInfo.Instance.ObjectivesId[i] == id)
@@ -277,6 +276,7 @@ namespace Game2
                     GameInfo.Instance.ObjectivesName.RemoveAt(i);
                     GameInfo.Instance.ObjectivesPositions.RemoveAt(i);
                     GameInfo.Instance.objective = GameInfo.Instance.ObjectivesPositions.Count - 1;
+                    i--;
                 }
             }
         }
