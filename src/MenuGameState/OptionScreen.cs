@@ -41,7 +41,10 @@ namespace MenuGameState
         public override void Update(GameTime gameTime, bool otherScreenHasFocus,
                                                        bool coveredByOtherScreen)
         {
-            ManageInput();
+            // Input is read only while this screen is the active one, not while it transitions
+            // off or another screen has the focus.
+            if (IsActive)
+                ManageInput();
 
             // When the player's own music has taken over the media player, menu ambiance is
             // stopped so the two do not play together.

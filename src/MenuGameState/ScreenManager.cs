@@ -189,6 +189,10 @@ namespace MenuGameState
                         coveredByOtherScreen = true;
                 }
             }
+
+            // Print debug trace?
+            if ( traceEnabled )
+                TraceScreens();
         }
 
         // print the screen list
