@@ -98,8 +98,9 @@ namespace Game2
         /// <param name="geom">geom to remove</param>
         public void RemoveGeom(Geom geom)
         {
-            if (geomList.Contains(geom))
-                RemoveGeom(geomList.IndexOf(geom));
+            int index = geomList.IndexOf(geom);
+            if (index >= 0)
+                RemoveGeom(index);
         }
         //-----------------------------------------------------------------
         /// <summary>
