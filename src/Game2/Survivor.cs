@@ -54,11 +54,12 @@ namespace Game2
                     // own physics.
                     geom.position = GameInfo.Instance.playerInfo[helicoId].ropePosition;
                     // The survivor counts as boarded once the rope end is less than 40 units below
-                    // the helicopter.
+                    // the helicopter and within 60 units to either side (the rope hangs 40 units
+                    // toward the facing side).
                     if (geom.position.Y < GameInfo.Instance.playerInfo[helicoId].position.Y + 40)
                     {
-                        if (geom.position.X < GameInfo.Instance.playerInfo[helicoId].position.X + 20 ||
-                            geom.position.X > GameInfo.Instance.playerInfo[helicoId].position.X - 20)
+                        if (geom.position.X < GameInfo.Instance.playerInfo[helicoId].position.X + 60 &&
+                            geom.position.X > GameInfo.Instance.playerInfo[helicoId].position.X - 60)
                         {
                             // Boarding by rope uses a seat, frees the rope for the next pickup and
                             // takes the survivor off the objective list.
