@@ -305,8 +305,13 @@ namespace Game2.Tests
             for (int m = 0; m < 2; m++)
             {
                 Hook(0, materials[m]);
-                Carry(0, palettes[m].X, palettes[m].Y - 8);
+                // The load sinks some 20 px more as the rope stretches under it: it comes over the
+                // palette 40 px higher, and goes down to 20 px over it once the rope has settled.
+                Carry(0, palettes[m].X, palettes[m].Y - 8 - 40);
                 FlyTo();
+                Hover(() => false, 60);
+                Carry(0, palettes[m].X, palettes[m].Y - 8);
+                Hover(() => false, 5);
                 game.Press(GameFixture.X);
                 Assert.True(Hover(() => Left("Material") == 1 - m, 60));
                 Assert.False(game.Run(() => GameInfo.Instance.levelFailed));
