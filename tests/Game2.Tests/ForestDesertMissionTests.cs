@@ -27,6 +27,7 @@ namespace Game2.Tests
         PlayerInfo[] players;
         Vector2[] pads;
         Vector2?[] at; // where each helicopter is held; null lets it go
+        Vector2?[] held; // where Hover last held each one
 
         public ForestDesertMissionTests(GameFixture game)
         {
@@ -47,6 +48,7 @@ namespace Game2.Tests
             players = game.Run(() => GameInfo.Instance.playerInfo.Take(nbOfPlayers).ToArray());
             pads = game.Run(() => helis.Select(h => h.geom.position).ToArray());
             at = new Vector2?[nbOfPlayers];
+            held = new Vector2?[nbOfPlayers];
             // On the pads of the layout, with the work still to do.
             Assert.True(game.WaitFor(() => helis.All(h => h.landedAtBase) && !GameInfo.Instance.levelCompleted, 30));
         }
@@ -74,10 +76,14 @@ namespace Game2.Tests
             {
                 for (int i = 0; i < helis.Length; i++)
                 {
+                    Vector2? last = held[i];
+                    held[i] = at[i];
                     if (at[i] == null)
                         continue;
                     Geom geom = helis[i].geom;
-                    Vector2 by = at[i].Value - geom.position;
+                    // The rope goes along when the point moves, not when the helicopter is taken
+                    // back from where it sank while a button was pressed.
+                    Vector2 by = at[i].Value - (last ?? geom.position);
                     geom.position = at[i].Value;
                     geom.velocity = geom.acceleration = geom.force = Vector2.Zero;
                     geom.angle = geom.angleForce = 0;
@@ -163,6 +169,7 @@ namespace Game2.Tests
             game.Press(GameFixture.A);
             Assert.True(game.WaitFor(() => !GameInfo.Instance.levelFailed && helis.All(h => h.Active), 60));
             at = new Vector2?[helis.Length];
+            held = new Vector2?[helis.Length];
             Vector2[] hang = Hang();
             for (int still = 0, frame = 0; still < 30; frame++)
             {
