@@ -93,7 +93,7 @@ namespace Game2
             geom.position = new Vector2(position.X, position.Y);
             // Must run after geom.position is set, since the rectangle is built at that position.
             geom.CreateRectangleGeom(textureLowRes, textureLowResFlip, geom.position);
-            geom.collisionCategory = 0;
+            geom.collisionCategory = (int)CollisionCategory.Helicopter;
             geom.affectedByGravity = true;
             geom.affectedByPhysics = true;
             geom.antiAngleForce = 0.99f;

@@ -69,7 +69,7 @@ namespace Game2
 
             geom.position = new Vector2(position.X, position.Y);
             geom.CreateRectangleGeom(textureLowRes, textureLowResFlipped, geom.position);
-            geom.collisionCategory = 0;
+            geom.collisionCategory = (int)CollisionCategory.Helicopter;
             geom.affectedByGravity = true;
             geom.affectedByPhysics = true;
             geom.antiAngleForce = 0.99f;

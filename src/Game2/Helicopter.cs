@@ -120,8 +120,8 @@ namespace Game2
             pixel = GameInfo.Instance.inGameContent.Load<Texture2D>("Sprites/Helicopter/pixel");
             heightGeom = new Geom();
             heightGeom.CreateRectangleGeom(pixel, Vector2.Zero);
-            heightGeom.OnCollision += new Geom.CollisionEventHandler(HeightCollision);
-            heightGeom.collisionCategory = (Int32)CollisionCategory.helicoFloat;
+            heightGeom.OnCollision += HeightCollision;
+            heightGeom.collisionCategory = (int)CollisionCategory.helicoFloat;
             heightGeom.team = playerId;
 
             side = -1;
@@ -146,7 +146,7 @@ namespace Game2
         {
             // This must be called after the geom exists and the derived class has been set up, and
             // before the first Update. Until then, geom collisions go unhandled.
-            geom.OnCollision += new Geom.CollisionEventHandler(OnCollision);
+            geom.OnCollision += OnCollision;
             geom.tag = this;
             geom.name = "helico";
         }
@@ -744,8 +744,8 @@ namespace Game2
         {
             // Multiplier pickups are ignored, so they do not count as ground for the height
             // reading.
-            if (geom2.collisionCategory < (Int32)CollisionCategory.multiplicator1
-                || geom2.collisionCategory > (Int32)CollisionCategory.multiplicator6)
+            if (geom2.collisionCategory < (int)CollisionCategory.multiplicator1
+                || geom2.collisionCategory > (int)CollisionCategory.multiplicator6)
             {
                 height = Math.Abs(geom1.rectangle.Y - position.Y);
                 heightGeom.position = new Vector2(geom.position.X, geom.position.Y + geom.height / 2 + 10);
@@ -762,8 +762,8 @@ namespace Game2
             // Any contact outside the multiplier and owner categories counts as landing. Helipads
             // refuel by 0.3 per contact up to about 99, hospitals set the hospital flag, and trees
             // cost 1 life per contact.
-            if (geom2.collisionCategory < (Int32)CollisionCategory.multiplicator1
-                || geom2.collisionCategory > (Int32)CollisionCategory.multiplicator6)
+            if (geom2.collisionCategory < (int)CollisionCategory.multiplicator1
+                || geom2.collisionCategory > (int)CollisionCategory.multiplicator6)
             {
 
                 if (geom2.collisionCategory != (int)CollisionCategory.owner)
@@ -791,8 +791,8 @@ namespace Game2
             // sea contact costs 30 life.
             if (((geom1.rectangle.Top + 40 > geom2.rectangle.Top
                 && geom2.collisionCategory != (int)CollisionCategory.sea
-                && (geom2.collisionCategory < (Int32)CollisionCategory.multiplicator1
-                || geom2.collisionCategory > (Int32)CollisionCategory.multiplicator6))
+                && (geom2.collisionCategory < (int)CollisionCategory.multiplicator1
+                || geom2.collisionCategory > (int)CollisionCategory.multiplicator6))
                 && (!geom2.name.StartsWith("destroyer") && geom2.collisionCategory != (int)CollisionCategory.owner))
                 || (geom1.rectangle.Top > geom2.rectangle.Top && geom2.collisionCategory == (int)CollisionCategory.sea))
                 life = 0;

@@ -302,7 +302,7 @@ namespace Game2
                                                                      Color.White, 0.0f, originBar, 1.0f, SpriteEffects.None, 0.0f);
 
                     /* PASSENGER OR BUCKET */
-                    if ((int)GameInfo.Instance.helicoType == 0 || GameInfo.Instance.helicoType == HelicoType.BLACKHAWK)
+                    if (GameInfo.Instance.helicoType == HelicoType.HUEY || GameInfo.Instance.helicoType == HelicoType.BLACKHAWK)
                     {
                         // On levels 10 and 12 a bucket is shown instead of passengers. bucket2
                         // marks a helicopter that carries water.
@@ -360,8 +360,8 @@ namespace Game2
         /// </summary>
         private float SignedAngle(Vector2 v1, Vector2 v2)
         {
-            float dot = v1.X * v2.Y - v1.Y * v2.X;          // determinant of [x1, y1] and [x2, y2]
-            return (float)Math.Atan2(dot, Vector2.Dot(v1, v2));
+            float cross = v1.X * v2.Y - v1.Y * v2.X;          // determinant of [x1, y1] and [x2, y2]
+            return (float)Math.Atan2(cross, Vector2.Dot(v1, v2));
         }
         /// <summary>
         /// Frees HUD resources

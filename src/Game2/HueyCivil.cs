@@ -90,7 +90,7 @@ namespace Game2
 
             // Category 0 makes VerifyIfCollision use the per-pixel test for every pair that
             // involves this helicopter.
-            geom.collisionCategory = 0;
+            geom.collisionCategory = (int)CollisionCategory.Helicopter;
             geom.affectedByGravity = true;
             geom.affectedByPhysics = true;
             geom.antiAngleForce = 0.99f;

@@ -27,11 +27,11 @@ namespace Game2
 
             // Only the point with id 19 gets a collision geom, team-tagged so that it collides as
             // "rope".
-            if (id == 19)
+            if (id == (int)MassId.ROPE)
             {
                 geom = new Geom();
                 geom.CreateRectangleGeom(texture, Vector2.Zero);
-                geom.collisionCategory = 1;
+                geom.collisionCategory = (int)CollisionCategory.HELI_HOOK;
                 geom.team = playerTeam;
                 geom.tag = this;
                 geom.name = "rope";
@@ -58,7 +58,7 @@ namespace Game2
             velocity += force / mass;
             position += velocity;
 
-            if (id == 19)
+            if (id == (int)MassId.ROPE)
             {
                 geom.position = position;
             }
