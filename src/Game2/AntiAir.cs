@@ -42,9 +42,9 @@ namespace Game2
             // The collision shape is built from the low-res texture, while drawing uses the full
             // texture.
             geom.CreateRectangleGeom(textureLowRes, Vector2.Zero);
-            geom.OnCollision += new Geom.CollisionEventHandler(OnCollision);
+            geom.OnCollision += OnCollision;
             geom.collisionCategory = (int)CollisionCategory.Enemy;
-            geom.team = 5;
+            geom.team = (int)EntityTeam.NPC;
             geom.scale = 4;
 
             // Collisions with BasicEnnemy geoms are ignored.

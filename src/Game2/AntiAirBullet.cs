@@ -33,7 +33,7 @@ namespace Game2
 
             geom.OnCollision += OnCollision;
             geom.angle = angle;
-            geom.team = 5;
+            geom.team = (int)EntityTeam.NPC;
             geom.position = position;
 
             geom.name = "antiairbullet";

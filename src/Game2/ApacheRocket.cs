@@ -51,10 +51,10 @@ namespace Game2
 
             geom = new Geom();
             geom.CreateRectangleGeom(texture, geom.position);
-            geom.OnCollision += new Geom.CollisionEventHandler(OnCollision);
+            geom.OnCollision += OnCollision;
             geom.angle = angle;
             geom.team = playerId;
-            geom.collisionCategory = (short)CollisionCategory.Rocket;
+            geom.collisionCategory = (int)CollisionCategory.Rocket;
             Matrix rotationMatrix = Matrix.CreateRotationZ(geom.angle);
             // Launch point is offset 25 units sideways (side = 1 right, -1 left) and 25 units
             // along local Y, then rotated by the heli angle. At angle 0 and side -1, the offset is
@@ -309,7 +309,7 @@ namespace Game2
             geom2.Colliding = false;
             // A hit helicopter loses 20 life per rocket. geom2.tag must hold a Helicopter whenever
             // the category is Helicopter.
-            if (geom2.collisionCategory == (short)CollisionCategory.Helicopter)
+            if (geom2.collisionCategory == (int)CollisionCategory.Helicopter)
             {
                 ((Helicopter)geom2.tag).life -= 20.0f;
             }

@@ -58,7 +58,7 @@ namespace Game2
             geom = new Geom();
             geom.CreateRectangleGeom(textureLowRes, position);
 
-            geom.OnCollision += new Geom.CollisionEventHandler(OnCollision);
+            geom.OnCollision += OnCollision;
 
             geom.collisionCategory = 8;
             geom.team = 2;
@@ -81,7 +81,7 @@ namespace Game2
 
             // The delivery tolerance is interval + 45 each side of the zone centre: 65 on
             // difficulty 0 and 60 otherwise.
-            if ((int)GameInfo.Instance.difficulty == 0)
+            if (GameInfo.Instance.difficulty == Difficulty.Easy)
             {
                 interval = 20;
             }
@@ -210,7 +210,7 @@ namespace Game2
             // Hooking needs a helicopter with a free place, nothing already on its rope and
             // takeObj set. It must sit within ±20 in X and within ±7 of two geom heights above the
             // cannon. For example, with height 10 its Y must lie between cannon Y − 27 and − 13.
-            if (geom2.collisionCategory == 1 && ((Mass)geom2.tag).id == (int)MassId.ROPE && GameInfo.Instance.playerInfo[((Mass)geom2.tag).playerId].placesLeft > 0
+            if (geom2.collisionCategory == (int)CollisionCategory.HELI_HOOK && ((Mass)geom2.tag).id == (int)MassId.ROPE && GameInfo.Instance.playerInfo[((Mass)geom2.tag).playerId].placesLeft > 0
             && !GameInfo.Instance.playerInfo[((Mass)geom2.tag).playerId].objOnRope && !onRope && geom2.position.Y < geom1.position.Y - geom1.height * 2 + 7 &&
                 geom2.position.Y > geom1.position.Y - geom1.height * 2 - 7 &&
                 geom2.position.X < geom1.position.X + 20 && geom2.position.X > geom1.position.X - 20 && GameInfo.Instance.playerInfo[((Mass)geom2.tag).playerId].takeObj)

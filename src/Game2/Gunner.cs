@@ -63,7 +63,7 @@ namespace Game2
             geom.CreateRectangleGeom(texture, geom.position);
             geom.OnCollision += OnCollision;
             geom.angle = angle; 
-            geom.team = 5;
+            geom.team = (int)EntityTeam.NPC;
             // Set after CreateRectangleGeom, which was given the default geom position, so the
             // bullet starts at the requested point.
             geom.position = position;
@@ -228,13 +228,13 @@ namespace Game2
             this.geom = new Geom();
             this.geom.CreateRectangleGeom(this.textureLowRes, Vector2.Zero);
             this.geom.OnCollision += OnCollision;
-            this.geom.collisionCategory = 6;
-            this.geom.team = 5;
+            this.geom.collisionCategory = (int)CollisionCategory.Enemy;
+            this.geom.team = (int)EntityTeam.NPC;
             // The collision rectangle comes from the low-res texture and is scaled by 4 to cover
             // the full sprite.
             this.geom.scale = 4;
 
-            this.geom.notCollidingList.Add(0);
+            this.geom.notCollidingList.Add((int)CollisionCategory.BasicEnnemy);
 
             this.geom.name = "gunner";
             this.name = "gunner";
@@ -299,8 +299,6 @@ namespace Game2
                 // idle until it passes attackWait.
                 if (this.timerAttack < this.attackInterval)
                 {
-                    Matrix rotation = Matrix.CreateRotationZ(this.geom.angle);
-
                     Vector2 direction = this.target - this.geom.position;
                     direction = Vector2.Normalize(direction);
 
@@ -389,9 +387,9 @@ namespace Game2
         /// </summary>
         private float SignedAngle(Vector2 v1, Vector2 v2)
         {
-            float val = v1.X * v2.Y - v1.Y * v2.X;
+            float cross = v1.X * v2.Y - v1.Y * v2.X;
 
-            return (float)Math.Atan2(val, Vector2.Dot(v1, v2));
+            return (float)Math.Atan2(cross, Vector2.Dot(v1, v2));
         }
 
         /// <summary>
@@ -429,13 +427,13 @@ namespace Game2
         {
 
 
-            if (geom2.collisionCategory == 3)
+            if (geom2.collisionCategory == (int)CollisionCategory.Bullet)
             {
                 // Both categories deal 101, more than enough to kill with one hit at 100 life or
                 // less.
                 life -= 101;
             }
-            else if (geom2.collisionCategory == 4)
+            else if (geom2.collisionCategory == (int)CollisionCategory.Plateforme)
             {
                 life -= 101;
             }

@@ -17,7 +17,7 @@ namespace Game2
         private float velocityX;
         private float oldX;
         private int helicoId = -1;
-        private int colorLvl = 0xff;
+        private int colorLvl = 255;
         private bool colorUp;
         private float originY;
         private bool lifted;
@@ -35,7 +35,7 @@ namespace Game2
             this.startPosition = position;
             base.geom = new Geom();
             base.geom.CreateRectangleGeom(base.textureLowRes, position);
-            base.geom.OnCollision += new Geom.CollisionEventHandler(this.OnCollision);
+            base.geom.OnCollision += this.OnCollision;
             base.geom.collisionCategory = 8;
             base.geom.team = 2;
             base.geom.scale = 4f;
@@ -43,13 +43,13 @@ namespace Game2
             base.geom.notCollidingList.Add(2);
             base.scale = 1f;
             this.originY = position.Y;
-            base.origin = new Vector2((float)(base.texture.Width / 2), (float)(base.texture.Height / 2));
+            base.origin = new Vector2(base.texture.Width / 2, base.texture.Height / 2);
             base.geom.position = position;
             base.geom.Active = true;
             // This overrides the team of 2 set a few lines above, so each material ends up with
             // its own negative team value derived from its id.
             base.geom.team = -id;
-            // Half-width of the delivery window around X 0x44e (1102): easy accepts 1093 to 1111,
+            // Half-width of the delivery window around X 1102: easy accepts 1093 to 1111,
             // other difficulties 1098 to 1106.
             if (GameInfo.Instance.difficulty == Difficulty.Easy)
             {
@@ -138,7 +138,7 @@ namespace Game2
                 if (this.colorUp)
                 {
                     this.colorLvl++;
-                    if (this.colorLvl >= 0xff)
+                    if (this.colorLvl >= 255)
                     {
                         this.colorUp = false;
                     }
@@ -172,10 +172,10 @@ namespace Game2
         /// </summary>
         private void OnCollision(Geom geom1, Geom geom2)
         {
-            // A hook needs a rope mass with id 0x13 whose player has a free place, nothing on the
+            // A hook needs a rope mass (MassId.ROPE) whose player has a free place, nothing on the
             // rope, and asked to take; the rope end must be within 7 units vertically of a point
             // two geom heights above the load and within 20 horizontally.
-            if ((geom2.collisionCategory == 1) && ((geom2.tag as Mass).id == 0x13)
+            if ((geom2.collisionCategory == (int)CollisionCategory.HELI_HOOK) && ((geom2.tag as Mass).id == (int)MassId.ROPE)
                 && (GameInfo.Instance.playerInfo[(geom2.tag as Mass).playerId].placesLeft > 0)
                 && !GameInfo.Instance.playerInfo[(geom2.tag as Mass).playerId].objOnRope
                 && !this.onRope
@@ -276,7 +276,7 @@ namespace Game2
                     return;
                 }
                 // Material 3 must touch Building5a within the interval window around X 1102.
-                if ((geom2.name == "Building5a") && ((this.nameid == '3') && ((this.geom.position.X > (0x44e - this.interval)) && (this.geom.position.X < (0x44e + this.interval)))))
+                if ((geom2.name == "Building5a") && ((this.nameid == '3') && ((this.geom.position.X > (1102 - this.interval)) && (this.geom.position.X < (1102 + this.interval)))))
                 {
                     if (!this.delivered)
                     {
@@ -291,7 +291,7 @@ namespace Game2
             }
             // Material 4 is delivered by resting on another material inside the same window, so it
             // has to be stacked.
-            if (((geom2.collisionCategory == 8) && (geom2.name == "material")) && ((this.nameid == '4') && ((this.geom.position.X > (0x44e - this.interval)) && (this.geom.position.X < (0x44e + this.interval)))))
+            if (((geom2.collisionCategory == 8) && (geom2.name == "material")) && ((this.nameid == '4') && ((this.geom.position.X > (1102 - this.interval)) && (this.geom.position.X < (1102 + this.interval)))))
             {
                 if (!this.delivered)
                 {

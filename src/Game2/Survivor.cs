@@ -24,11 +24,11 @@ namespace Game2
             this.id = id;
             geom = new Geom();
             geom.CreateRectangleGeom(textureLowRes, position);
-            geom.OnCollision += new Geom.CollisionEventHandler(OnCollision);
-            geom.collisionCategory = (Byte)CollisionCategory.NPC;
+            geom.OnCollision += OnCollision;
+            geom.collisionCategory = (int)CollisionCategory.NPC;
             // Survivors do not collide with background geometry.
             geom.notCollidingList.Add((int)CollisionCategory.BACKGROUND);
-            geom.team = (Byte)EntityTeam.NPC;
+            geom.team = (int)EntityTeam.NPC;
             geom.scale = 4;
             this.scale = 1;
             origin = new Vector2(texture.Width / 2, texture.Height / 2);
@@ -115,7 +115,7 @@ namespace Game2
         {
             // Rope pickup needs a free seat and an empty rope on that player; it adds 0.3 mass now
             // and takes the seat only on boarding.
-            if (geom2.collisionCategory == (UInt16)CollisionCategory.HELI_HOOK && ((Mass)(geom2.tag)).id == (short)MassId.ROPE
+            if (geom2.collisionCategory == (int)CollisionCategory.HELI_HOOK && ((Mass)geom2.tag).id == (int)MassId.ROPE
                 && GameInfo.Instance.playerInfo[((Mass)(geom2.tag)).playerId].placesLeft > 0 && !GameInfo.Instance.playerInfo[((Mass)(geom2.tag)).playerId].objOnRope)
             {
                 GameInfo.Instance.playerInfo[((Mass)(geom2.tag)).playerId].mass += 0.3f;
@@ -130,7 +130,7 @@ namespace Game2
                 PhysicManager.Instance.Deactivate(geom.id);
                 SoundManagerInGame.Instance.PlaySound(SoundInGame.hook);
             }
-            else if (geom2.collisionCategory == (UInt16)CollisionCategory.Helicopter
+            else if (geom2.collisionCategory == (int)CollisionCategory.Helicopter
                 && GameInfo.Instance.playerInfo[((Helicopter)geom2.tag).PlayerId].placesLeft > 0 && GameInfo.Instance.playerInfo[((Helicopter)geom2.tag).PlayerId].landed && !onRope)
             {
                 GameInfo.Instance.playerInfo[((Helicopter)geom2.tag).PlayerId].placesLeft--;

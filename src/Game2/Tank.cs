@@ -35,10 +35,10 @@ namespace Game2
             // Collision shape comes from the low-res texture and is scaled by 4.
             geom.CreateRectangleGeom(textureLowRes, Vector2.Zero);
             geom.OnCollision += OnCollision;
-            geom.collisionCategory = 6;
-            geom.team = 5;
+            geom.collisionCategory = (int)CollisionCategory.Enemy;
+            geom.team = (int)EntityTeam.NPC;
             geom.scale = 4;
-            geom.notCollidingList.Add(0);
+            geom.notCollidingList.Add((int)CollisionCategory.BasicEnnemy);
             geom.name = "tank";
             startPosition = position;
             origin = new Vector2(texture.Width / 2, texture.Height / 2);
@@ -65,11 +65,11 @@ namespace Game2
         private void OnCollision(Geom geom1, Geom geom2)
         {
             // Category 3 hits cost 35 life and category 4 hits cost 20.
-            if (geom2.collisionCategory == 3)
+            if (geom2.collisionCategory == (int)CollisionCategory.Bullet)
             {
                 life -= 35;
             }
-            else if (geom2.collisionCategory == 4)
+            else if (geom2.collisionCategory == (int)CollisionCategory.Plateforme)
             {
                 life -= 20;
             }

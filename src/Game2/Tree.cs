@@ -37,7 +37,7 @@ namespace Game2
 
             geom = new Geom();
             geom.CreateRectangleGeom(textureLowRes, position);
-            geom.OnCollision += new Geom.CollisionEventHandler(OnCollision);
+            geom.OnCollision += OnCollision;
             // Category and team 9 are shared with the geom's identity. -1 is added to its
             // not-colliding list.
             geom.collisionCategory = 9;
@@ -45,7 +45,7 @@ namespace Game2
             geom.scale = 4f;
             geom.name = "tree";
             this.name = name;
-            geom.notCollidingList.Add(-1);
+            geom.notCollidingList.Add((int)CollisionCategory.BACKGROUND);
 
             // The draw scale is forced to 1 whatever scale was passed in. The geom uses its own
             // scale of 4.
