@@ -92,7 +92,7 @@ namespace Game2
         {
             float totalTimeElapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            if (Start1)
+            if (Started)
             {
                 timer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 if (timer > speed)

@@ -72,7 +72,7 @@ namespace Game2
         /// <summary>
         /// Returns whether the emitter is running.
         /// </summary>
-        public bool Start1
+        public bool Started
         {
             get { return start; }
         }

@@ -86,7 +86,7 @@ namespace Game2
             // Elapsed time in seconds drives both the modifiers and the particle motion.
             double totalTimeElapsed = gameTime.ElapsedGameTime.TotalSeconds;
 
-            if (Start1)
+            if (Started)
             {
                 for (int i = 0; i < particles.Count; i++)
                 {
@@ -124,7 +124,7 @@ namespace Game2
         public override void Draw()
         {
 
-            if (Start1)
+            if (Started)
             {
                 for (int i = 0; i < particles.Count; i++)
                 {

@@ -120,7 +120,7 @@ namespace Game2
             float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
 
-            if (Start1)
+            if (Started)
             {
                 // timer counts milliseconds, so speed = 20 means at most one new particle every 20
                 // ms, whatever the frame rate.

@@ -74,7 +74,7 @@ namespace Game2
         {
             float elapsedTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            if (Start1)
+            if (Started)
             {
                 timer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 // A new particle is added once more than 20 ms have passed.

@@ -69,9 +69,9 @@ namespace Game2
 
 
             // Rotation is a random angle from 0 to 2π in steps of 0.001.
-            float time = (float)(2 * Math.PI) * 1000.0f;
+            float maxRotation = (float)(2 * Math.PI) * 1000.0f;
             particles[k].Age = 0;
-            particles[k].Rotation = random.Next((int)time) / 1000f;
+            particles[k].Rotation = random.Next((int)maxRotation) / 1000f;
             particles[k].Velocity = direction;
             // Speed is a random integer from MaxRadius - 10 up to MaxRadius - 1.
             particles[k].Velocity *= random.Next(MaxRadius - 10, MaxRadius);
@@ -83,7 +83,7 @@ namespace Game2
         {
             float elapsedTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            if (Start1)
+            if (Started)
             {
                 timer += (float)(gameTime.ElapsedGameTime.TotalMilliseconds);
                 if (timer > speed)

@@ -80,7 +80,7 @@ namespace Game2
                 switch (sound)
                 {
                     case SoundInMenu.Ambiance:
-                        this.ambianceInstance.Volume = (float) Math.Round((double)vol, 1);
+                        this.ambianceInstance.Volume = (float) Math.Round(vol, 1);
                         this.ambianceInstance.Play();
                         break;
                     case SoundInMenu.SetSound:

@@ -58,15 +58,15 @@ namespace Game2
         {
             // The two directions perpendicular to the current orientation, negated. For
             // orientation (1,0) they are (0,1) and (0,-1).
-            Vector2 vector1 = Vector2.Normalize(-Rotate(this.orientation, -MathHelper.PiOver2));
-            Vector2 vector2 = Vector2.Normalize(-Rotate(this.orientation, MathHelper.PiOver2));
+            Vector2 firstOrientation = Vector2.Normalize(-Rotate(this.orientation, -MathHelper.PiOver2));
+            Vector2 secondOrientation = Vector2.Normalize(-Rotate(this.orientation, MathHelper.PiOver2));
 
             // Scaled by 1000 so the int bounds passed to RandomVector keep three decimals. For
             // example, 0.7071 becomes 707.
-            float tempX1 = vector1.X * 1000;
-            float tempX2 = vector2.X * 1000;
-            float tempY1 = vector1.Y * 1000;
-            float tempY2 = vector2.Y * 1000;
+            float tempX1 = firstOrientation.X * 1000;
+            float tempX2 = secondOrientation.X * 1000;
+            float tempY1 = firstOrientation.Y * 1000;
+            float tempY2 = secondOrientation.Y * 1000;
 
             // The orientation is overwritten, so the next particle's spread is computed from this
             // particle's direction.
@@ -76,12 +76,12 @@ namespace Game2
                             orientation, random.Next(360), Color.White, 1f));
 
             //Particle Configuration
-            float maxAngularVelocity = MathHelper.TwoPi * 1000;
+            float maxRotation = MathHelper.TwoPi * 1000;
             // k points at the particle just added. This relies on k equalling the particle count
             // before Add.
             particles[k].Age = 0;
             // A random angle from 0 to 2π in steps of 0.001.
-            particles[k].Rotation = (random.Next((int)maxAngularVelocity) / 1000f);
+            particles[k].Rotation = (random.Next((int)maxRotation) / 1000f);
             particles[k].Velocity = orientation;
             particles[k].Velocity *= random.Next(MaxRadius);
             k++;
@@ -93,7 +93,7 @@ namespace Game2
 
             float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            if (Start1)
+            if (Started)
             {
                 timer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
                 

@@ -85,12 +85,11 @@ namespace Game2
         public override void Update(GameTime gameTime) // s'occupe de l'age des particules et de leur suppression si trop âgée
         {
             float elapsed;
-            TimeSpan time = gameTime.ElapsedGameTime;
-            elapsed = (float)time.TotalSeconds;
-            if (Start1)
+            elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            if (Started)
             {
                 timer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
-                // About one drop every 30 ms while Start1 is set, and only below the particle cap.
+                // About one drop every 30 ms while Started is set, and only below the particle cap.
                 if (timer > speed && particles.Count < particleCount)
                 {
                     AddParticle();

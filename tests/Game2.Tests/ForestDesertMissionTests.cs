@@ -277,7 +277,7 @@ namespace Game2.Tests
             Start(9, 1, Difficulty.Easy);
             Vector2 fire = new Vector2(2400, 1040);
             Assert.Equal(new[] { fire }, Objectives("Fire"));
-            Assert.True(game.Run(() => ParticleManager.Instance.forestFireEmitter1.Start1 && ParticleManager.Instance.forestFireEmitter1.ParticleCount == 100));
+            Assert.True(game.Run(() => ParticleManager.Instance.forestFireEmitter1.Started && ParticleManager.Instance.forestFireEmitter1.ParticleCount == 100));
 
             PutOut(10600, fire, 0);
             Assert.True(game.WaitFor(() => Left("Fire") == 0, 10));
@@ -332,7 +332,7 @@ namespace Game2.Tests
             Start(11, 1, Difficulty.Hard);
             Vector2[] fires = { new Vector2(19286, 874), new Vector2(19444, 944) };
             Assert.Equal(fires, Objectives("Fire"));
-            Assert.True(game.Run(() => ParticleManager.Instance.forestFireEmitter2.Start1 && ParticleManager.Instance.forestFireEmitter2.ParticleCount == 120));
+            Assert.True(game.Run(() => ParticleManager.Instance.forestFireEmitter2.Started && ParticleManager.Instance.forestFireEmitter2.ParticleCount == 120));
 
             PutOut(18700, (fires[0] + fires[1]) / 2, 0, 1);
             Assert.True(game.WaitFor(() => Left("Fire") == 0, 10));

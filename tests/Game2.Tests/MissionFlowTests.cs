@@ -77,7 +77,7 @@ namespace Game2.Tests
 
             game.Run(() => helicopter.life = 0);
             Assert.True(game.WaitFor(() => GameInfo.Instance.levelFailed, 60));
-            Assert.True(game.Run(() => ParticleManager.Instance.explosionEmitter.Start1 && !helicopter.Active));
+            Assert.True(game.Run(() => ParticleManager.Instance.explosionEmitter.Started && !helicopter.Active));
             // The explosion's particles keep their orange as they fade.
             Color[] colors = game.Run(() => ((List<Particle>)particles.GetValue(ParticleManager.Instance.explosionEmitter))
                 .Select(p => (Color)particleColor.GetValue(p)).ToArray());
