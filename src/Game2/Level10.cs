@@ -343,14 +343,14 @@ namespace Game2
         bool VerifyVictory()
         {
             // Victory needs every seated helicopter to be landed at base and no fire still active.
-            bool allFlames = true;
+            bool result = true;
             for (int i = 0; i < 2; i++)
             {
                 if (playingPlayers[i] != null)
                 {
                     if (PlayerList[i].landedAtBase == false)
                     {
-                        allFlames = false;
+                        result = false;
                     }
                 }
             }
@@ -362,7 +362,7 @@ namespace Game2
                 // update at the earliest.
                 if (fireActive[i])
                 {
-                    allFlames = false;
+                    result = false;
                     if (GameInfo.Instance.fireStrength[i] <= 0)
                     {
                         fireActive[i] = false;
@@ -372,7 +372,7 @@ namespace Game2
                 }
             }
 
-            return allFlames;
+            return result;
         }
 
 

@@ -365,8 +365,8 @@ namespace Game2
                 {
                     // The vertical gap is doubled so height differences zoom out faster. A
                     // combined distance of 2000 gives zoom2 = 0.5.
-                    playerDistance = new Vector2((float)Math.Abs(GameInfo.Instance.playerInfo[0].position.X - GameInfo.Instance.playerInfo[1].position.X),
-                        (float)Math.Abs(GameInfo.Instance.playerInfo[0].position.Y - GameInfo.Instance.playerInfo[1].position.Y) * 2);
+                    playerDistance = new Vector2(Math.Abs(GameInfo.Instance.playerInfo[0].position.X - GameInfo.Instance.playerInfo[1].position.X),
+                        Math.Abs(GameInfo.Instance.playerInfo[0].position.Y - GameInfo.Instance.playerInfo[1].position.Y) * 2);
                     float length = playerDistance.Length();
                     if (length != 0)
                     {
@@ -441,10 +441,10 @@ namespace Game2
             int minutes = (int)levelTimer / 60;
             int seconds = (int)levelTimer % 60;
 
-            string text = string.Format("{0}:{1:0#}", minutes, seconds);
+            string timer = string.Format("{0}:{1:0#}", minutes, seconds);
 
             GameInfo.Instance.ScreenManager.SpriteBatch.Begin();
-            GameInfo.Instance.ScreenManager.SpriteBatch.DrawString(GameInfo.Instance.ScreenManager.LoadingFont, text,
+            GameInfo.Instance.ScreenManager.SpriteBatch.DrawString(GameInfo.Instance.ScreenManager.LoadingFont, timer,
                 new Vector2(safeArea.Center.X - 60, safeArea.Top), Color.Black);
             GameInfo.Instance.ScreenManager.SpriteBatch.End();
         }

@@ -177,25 +177,25 @@ namespace Game2
         {
             int nbPlayer = 0;
             float max = 10000;
-            Vector2 vectVal = Vector2.Zero;
+            Vector2 camPos = Vector2.Zero;
             for (int i = 0; i < 2; ++i)
                 if (playerList[i] != null && playerList[i].Active)
                 {
                     if (playerList[i].position.Y < max)
                         max = playerList[i].position.Y;
-                    vectVal += playerList[i].position;
+                    camPos += playerList[i].position;
                     nbPlayer++;
                 }
 
             if (nbPlayer != 0)
             {
-                vectVal /= (float)nbPlayer;
+                camPos /= nbPlayer;
                 zoom1 = PowerCurveCam(max / 1218f);
 
                 if (this.nbOfPlayer == 2)
                 {
-                    playerDistance = new Vector2((float)Math.Abs(GameInfo.Instance.playerInfo[0].position.X - GameInfo.Instance.playerInfo[1].position.X),
-                                                 ((float)Math.Abs(GameInfo.Instance.playerInfo[0].position.Y - GameInfo.Instance.playerInfo[1].position.Y)) * 2);
+                    playerDistance = new Vector2(Math.Abs(GameInfo.Instance.playerInfo[0].position.X - GameInfo.Instance.playerInfo[1].position.X),
+                                                 Math.Abs(GameInfo.Instance.playerInfo[0].position.Y - GameInfo.Instance.playerInfo[1].position.Y) * 2);
                     float maxDist = playerDistance.Length();
                     if (maxDist != 0)
                     {
@@ -216,15 +216,15 @@ namespace Game2
                 else if (Camera.Instance.Zoom > maxZoom)
                     Camera.Instance.Zoom = maxZoom;
 
-                vectVal.Y = 950 * (Camera.Instance.Zoom + 0.223f);
+                camPos.Y = 950 * (Camera.Instance.Zoom + 0.223f);
 
-                if (vectVal.X < -2021)
-                    vectVal.X = -2021;
-                else if (vectVal.X > 15988)
-                    vectVal.X = 15988;
-                oldCamPos = vectVal;
+                if (camPos.X < -2021)
+                    camPos.X = -2021;
+                else if (camPos.X > 15988)
+                    camPos.X = 15988;
+                oldCamPos = camPos;
 
-                Camera.Instance.Update(gameTime, vectVal);
+                Camera.Instance.Update(gameTime, camPos);
             }
             else
                 Camera.Instance.Update(gameTime, oldCamPos);

@@ -199,19 +199,19 @@ namespace Game2
             // Holds the smallest Y among the active helicopters, meaning the highest one on
             // screen. 10000 is the starting value when no player has been checked yet.
             float max = 10000;
-            Vector2 vectVal = Vector2.Zero;
+            Vector2 camPos = Vector2.Zero;
             for (int i = 0; i < 2; ++i)
                 if (playerList[i] != null && playerList[i].Active)
                 {
                     if (playerList[i].position.Y < max)
                         max = playerList[i].position.Y;
-                    vectVal += playerList[i].position;
+                    camPos += playerList[i].position;
                     nbPlayer++;
                 }
 
             if (nbPlayer != 0)
             {
-                vectVal /= (float)nbPlayer;
+                camPos /= nbPlayer;
                 // Height-based zoom. For example, Y = 609 gives 609 / 1218 = 0.5, then the power
                 // curve is applied.
                 zoom1 = PowerCurveCam(max / 1218f);
@@ -220,8 +220,8 @@ namespace Game2
                 {
                     // Vertical separation is doubled, so players spread vertically make the camera
                     // zoom out sooner than the same horizontal gap would.
-                    playerDistance = new Vector2((float)Math.Abs(GameInfo.Instance.playerInfo[0].position.X - GameInfo.Instance.playerInfo[1].position.X),
-                                                 ((float)Math.Abs(GameInfo.Instance.playerInfo[0].position.Y - GameInfo.Instance.playerInfo[1].position.Y)) * 2);
+                    playerDistance = new Vector2(Math.Abs(GameInfo.Instance.playerInfo[0].position.X - GameInfo.Instance.playerInfo[1].position.X),
+                                                 Math.Abs(GameInfo.Instance.playerInfo[0].position.Y - GameInfo.Instance.playerInfo[1].position.Y) * 2);
                     float maxDist = playerDistance.Length();
                     // When both helicopters are at the same spot, zoom2 keeps its previous value
                     // rather than dividing by zero.
@@ -250,17 +250,17 @@ namespace Game2
 
                 // Camera Y comes only from the zoom, not from the players. For example, zoom 1
                 // gives 950 * 1.223 = 1161.85.
-                vectVal.Y = 950 * (Camera.Instance.Zoom + 0.223f);
+                camPos.Y = 950 * (Camera.Instance.Zoom + 0.223f);
 
                 // Keeps the camera centre within the horizontal bounds of this map.
-                if (vectVal.X < -2014)
-                    vectVal.X = -2014;
-                else if (vectVal.X > 16010)
-                    vectVal.X = 16010;
+                if (camPos.X < -2014)
+                    camPos.X = -2014;
+                else if (camPos.X > 16010)
+                    camPos.X = 16010;
                 // Saved so the camera can hold still when no helicopter is active.
-                oldCamPos = vectVal;
+                oldCamPos = camPos;
 
-                Camera.Instance.Update(gameTime, vectVal);
+                Camera.Instance.Update(gameTime, camPos);
             }
             else
                 Camera.Instance.Update(gameTime, oldCamPos);

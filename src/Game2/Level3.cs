@@ -192,7 +192,7 @@ namespace Game2
         /// <returns>true if every active player has landed at the base.</returns>
         private bool VerifyVictory()
         {
-            bool loc = true;
+            bool result = true;
             for (int i = 0; i < 2; i++)
             {
                 if (playingPlayers[i].HasValue)
@@ -211,10 +211,10 @@ namespace Game2
                     // One active player away from base is enough to block victory. If no slot is
                     // playing, this returns true.
                     if (!PlayerList[i].landedAtBase)
-                        loc = false;
+                        result = false;
                 }
             }
-            return loc;
+            return result;
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace Game2
             }
             if (nbofplayeractif != 0)
             {
-                middle /= (float)nbofplayeractif;
+                middle /= nbofplayeractif;
                 // The highest helicopter drives zoom1. At Y 1218 this gives 1, and at Y 609 about
                 // 0.637.
                 zoom1 = PowerCurveCam(maxHeight / 1218f);

@@ -56,7 +56,7 @@ namespace Game2
 			// position array in length.
 			for (int i = 0; i < this.texturesSky.Length; i++)
 			{
-				GameInfo.Instance.ScreenManager.SpriteBatch.Draw(this.texturesSky[i], this.positionSky[i], null, Color.White, 0f, new Vector2((float)(this.texturesSky[i].Width / 2), (float)(this.texturesSky[i].Height / 2)), 1f, SpriteEffects.None, 0f);
+				GameInfo.Instance.ScreenManager.SpriteBatch.Draw(this.texturesSky[i], this.positionSky[i], null, Color.White, 0f, new Vector2(this.texturesSky[i].Width / 2, this.texturesSky[i].Height / 2), 1f, SpriteEffects.None, 0f);
 			}
 			GameInfo.Instance.ScreenManager.SpriteBatch.End();
 			// A separate batch is needed because the ground uses a different transform; drawing it
@@ -65,7 +65,7 @@ namespace Game2
 			GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, this.transfoMatrix);
 			for (int i = 0; i < this.texturesGround.Length; i++)
 			{
-				GameInfo.Instance.ScreenManager.SpriteBatch.Draw(this.texturesGround[i], this.positionGround[i], null, Color.White, 0f, new Vector2((float)(this.texturesGround[i].Width / 2), (float)(this.texturesGround[i].Height / 2)), 1f, SpriteEffects.None, 0f);
+				GameInfo.Instance.ScreenManager.SpriteBatch.Draw(this.texturesGround[i], this.positionGround[i], null, Color.White, 0f, new Vector2(this.texturesGround[i].Width / 2, this.texturesGround[i].Height / 2), 1f, SpriteEffects.None, 0f);
 			}
 			GameInfo.Instance.ScreenManager.SpriteBatch.End();
 		}

@@ -144,7 +144,7 @@ namespace Game2
 
         private bool VerifyVictory()
         {
-            bool flag = true;
+            bool result = true;
             for (int i = 0; i < 2; i++)
             {
                 if (this.playingPlayers[i] != null)
@@ -161,12 +161,12 @@ namespace Game2
                     }
                     if (!this.PlayerList[i].landedAtBase)
                     {
-                        flag = false;
+                        result = false;
                     }
 
                 }
             }
-            return flag;
+            return result;
         }
 
         /// <summary>
@@ -175,16 +175,16 @@ namespace Game2
         /// </summary>
         private float PowerCurveCam(float value)
         {
-            return ((float)(Math.Pow((double)Math.Abs(value), (double)0.65f) * Math.Sign(value)));
+            return ((float)(Math.Pow(Math.Abs(value), 0.65f) * Math.Sign(value)));
         }
 
         private void UpdateCameraPosition(GameTime gameTime)
         {
-            int num = 0;
+            int nbOfPlayerActive = 0;
             // 10000 is a starting value above any height in the level, so the first active player
             // sets Y.
             float Y = 10000f;
-            Vector2 zero = Vector2.Zero;
+            Vector2 camPos = Vector2.Zero;
             for (int i = 0; i < 2; i++)
             {
                 if ((this.playerList[i] != null) && this.playerList[i].Active)
@@ -193,24 +193,24 @@ namespace Game2
                     {
                         Y = this.playerList[i].position.Y;
                     }
-                    zero += this.playerList[i].position;
-                    num++;
+                    camPos += this.playerList[i].position;
+                    nbOfPlayerActive++;
                 }
             }
-            if (num != 0)
+            if (nbOfPlayerActive != 0)
             {
-                zero /= (float)num;
+                camPos /= nbOfPlayerActive;
                 // The zoom grows as the highest helicopter goes lower; Y of 1218 gives zoom 1.
                 this.zoom1 = PowerCurveCam((Y) / 1218);
                 if (this.nbOfPlayer == 2)
                 {
                     // Horizontal gap is weighted 1.2 and vertical 2; zoom2 = 1000 / distance, so a
                     // 1000-unit spread gives zoom 1. A zero distance keeps the previous zoom2.
-                    this.playerDistance = new Vector2((float)Math.Abs((double)((GameInfo.Instance.playerInfo[0].position.X - GameInfo.Instance.playerInfo[1].position.X) * 1.2f)), (float)(Math.Abs((double)(GameInfo.Instance.playerInfo[0].position.Y - GameInfo.Instance.playerInfo[1].position.Y)) * 2));
-                    float num3 = this.playerDistance.Length();
-                    if (num3 != 0f)
+                    this.playerDistance = new Vector2(Math.Abs((GameInfo.Instance.playerInfo[0].position.X - GameInfo.Instance.playerInfo[1].position.X) * 1.2f), Math.Abs(GameInfo.Instance.playerInfo[0].position.Y - GameInfo.Instance.playerInfo[1].position.Y) * 2);
+                    float length = this.playerDistance.Length();
+                    if (length != 0f)
                     {
-                        this.zoom2 = 1000f / num3;
+                        this.zoom2 = 1000f / length;
                     }
                 }
                 if (this.zoom1 < this.zoom2)
@@ -231,17 +231,17 @@ namespace Game2
                 }
                 // The camera height follows zoom, not the players, keeping the ground in frame;
                 // zoom 1 gives Y about 1284.
-                zero.Y = 1050f * (Camera.Instance.Zoom + .223f);
-                if (zero.X < -2000f)
+                camPos.Y = 1050f * (Camera.Instance.Zoom + .223f);
+                if (camPos.X < -2000f)
                 {
-                    zero.X = -2000f;
+                    camPos.X = -2000f;
                 }
-                else if (zero.X > 12911f)
+                else if (camPos.X > 12911f)
                 {
-                    zero.X = 12911f;
+                    camPos.X = 12911f;
                 }
-                this.oldCamPos = zero;
-                Camera.Instance.Update(gameTime, zero);
+                this.oldCamPos = camPos;
+                Camera.Instance.Update(gameTime, camPos);
             }
             else
             {

@@ -214,7 +214,7 @@ namespace Game2
                     // Horizontal spread is weighted by 1.2 and vertical spread by 2. Example:
                     // players 500 apart on X and level give a length of 600, so zoom2 = 1000/600 ≈
                     // 1.67.
-                    playerDistance = new Vector2((float)Math.Abs((GameInfo.Instance.playerInfo[0].position.X - GameInfo.Instance.playerInfo[1].position.X)*1.2f), (float)Math.Abs(GameInfo.Instance.playerInfo[0].position.Y - GameInfo.Instance.playerInfo[1].position.Y)*2);
+                    playerDistance = new Vector2(Math.Abs((GameInfo.Instance.playerInfo[0].position.X - GameInfo.Instance.playerInfo[1].position.X)*1.2f), Math.Abs(GameInfo.Instance.playerInfo[0].position.Y - GameInfo.Instance.playerInfo[1].position.Y)*2);
                     float distanceBetweenPlayers = playerDistance.Length();
                     // On zero distance, and in one-player games, zoom2 keeps its previous value.
                     if (distanceBetweenPlayers != 0)

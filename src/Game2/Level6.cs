@@ -261,7 +261,7 @@ namespace Game2
         {
             // Keeps the sign and raises the magnitude to the 0.65 power; for instance 0.5 gives
             // about 0.64.
-            return (float)Math.Sign(value) * (float)Math.Pow((double)Math.Abs(value), 0.65f);
+            return Math.Sign(value) * (float)Math.Pow(Math.Abs(value), 0.65f);
         }
 
         private void UpdateCameraPosition(GameTime gameTime)
