@@ -57,8 +57,8 @@ namespace Game2
 			this.textureLowRes = GameInfo.Instance.inGameContent.Load<Texture2D>("Sprites/" + type + "/lowres/" + name);
 			// Intensity and alpha are 0-255; e.g. intensity 128 gives a grey tint of about 0.5 per
 			// channel.
-			this.color = new Color((float)intensity / 255f, (float)intensity / 255f, (float)intensity / 255f, (float)alpha / 255f);
-			this.origin = new Vector2((float)(this.texture.Width / 2), (float)(this.texture.Height / 2));
+			this.color = new Color(intensity / 255f, intensity / 255f, intensity / 255f, alpha / 255f);
+			this.origin = new Vector2(this.texture.Width / 2, this.texture.Height / 2);
 			this.geom = new Geom();
 			this.geom.CreateRectangleGeom(this.textureLowRes, position);
 			this.geom.angle = rotation;
@@ -86,8 +86,7 @@ namespace Game2
 			if (this.texture != null && this.active && Camera.Instance.IsObjectVisibleCamera(this.geom.position, this.texture))
 			{
 				this.geom.Active = true;
-				Matrix value = Camera.Instance.CreateTransfoMatrix(1f, 1f);
-				GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, value);
+				GameInfo.Instance.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, Camera.Instance.CreateTransfoMatrix(1f, 1f));
 				GameInfo.Instance.ScreenManager.SpriteBatch.Draw(this.texture, this.geom.position, null, this.color, this.geom.angle, this.origin, this.scale, SpriteEffects.None, 0f);
 				GameInfo.Instance.ScreenManager.SpriteBatch.End();
 				return;

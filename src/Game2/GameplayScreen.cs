@@ -219,8 +219,6 @@ namespace Game2
         public override void Draw(GameTime gameTime)
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
-            Rectangle fullscreen = new Rectangle(0, 0, viewport.Width, viewport.Height);
 
             ScreenManager.GraphicsDevice.Clear(Color.Black);
 

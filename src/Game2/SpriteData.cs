@@ -57,28 +57,20 @@ namespace Game2
 
         public void ReadXml(XmlReader reader)
         {
-            string t = reader.GetAttribute("type");
-            type = t;
-            string s = reader.GetAttribute("sprite");
-            sprite = s;
-            string p = reader.GetAttribute("position");
-            string[] temp = p.Split('/');
+            type = reader.GetAttribute("type");
+            sprite = reader.GetAttribute("sprite");
+            string[] temp = reader.GetAttribute("position").Split('/');
             // Position parts are read as WriteXml writes them, fractional values included.
             position = new Vector2(position.X = float.Parse(temp[0]), position.Y = float.Parse(temp[1]));
-            string r = reader.GetAttribute("rotation");
             // Rotation and scale are parsed with the current culture, so files must use that
             // culture's decimal separator.
-            rotation = float.Parse(r);
-            string s1 = reader.GetAttribute("scale");
-            scale = float.Parse(s1, NumberStyles.Any, ci);
-            string i = reader.GetAttribute("intensity");
-            intensity = Int32.Parse(i);
-            string a = reader.GetAttribute("alpha");
-            alpha = Int32.Parse(a);
-            string v = reader.GetAttribute("visible");
+            rotation = float.Parse(reader.GetAttribute("rotation"));
+            scale = float.Parse(reader.GetAttribute("scale"), NumberStyles.Any, ci);
+            intensity = Int32.Parse(reader.GetAttribute("intensity"));
+            alpha = Int32.Parse(reader.GetAttribute("alpha"));
             // Anything other than exactly "False", including a missing attribute, counts as
             // visible.
-            if (v == "False")
+            if (reader.GetAttribute("visible") == "False")
             {
                 visible = false;
             }

@@ -46,9 +46,8 @@ namespace Game2
                 {
                     return;
                 }
-                SpriteData[] sprites = (SpriteData[])value;
                 spriteList.Clear();
-                foreach (SpriteData sprite in sprites)
+                foreach (SpriteData sprite in value)
                 {
                    
                     spriteList.Add(sprite);
