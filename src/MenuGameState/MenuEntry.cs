@@ -52,7 +52,6 @@ namespace MenuGameState
         {
             // Draw the selected entry in saddle brown, otherwise black.
             Microsoft.Xna.Framework.Color color = isSelected ? Microsoft.Xna.Framework.Color.SaddleBrown : Microsoft.Xna.Framework.Color.Black;
-            double time = gameTime.TotalGameTime.TotalSeconds;
 
             float pulsate = 1;
             // Alpha comes from the screen transition, so the text fades with the screen.
